@@ -1,0 +1,32 @@
+using System.Diagnostics;
+
+namespace UFIDA.TelnoVo
+{
+	/// <summary>
+	/// Runs an external program hidden, writes comfirm as one line to its stdin if it is not null,
+	/// and returns everything written to stdout; stderr is redirected but never read.
+	/// </summary>
+	class Command
+	{
+
+		public static string Execute(string cmd,string arg,string comfirm){
+			Process process = new Process();
+			process.StartInfo.FileName = cmd;
+			process.StartInfo.Arguments = arg;
+			process.StartInfo.UseShellExecute = false;
+			process.StartInfo.RedirectStandardInput = true;
+			process.StartInfo.RedirectStandardOutput = true;
+			process.StartInfo.RedirectStandardError = true;
+			process.StartInfo.CreateNoWindow = true;
+
+			process.Start();
+			if(comfirm!=null)
+				process.StandardInput.WriteLine(comfirm);
+
+			string output = process.StandardOutput.ReadToEnd();
+			process.WaitForExit();
+			process.Close();
+			return output;
+		}
+	}
+}
