@@ -34,6 +34,7 @@ namespace UFIDA.TelnoVo.TelnoVoDbAccess
 		private const string spname="spname";
 
 		private const string setuptime="setuptime";
+		private const string clienttype="clienttype";
 
 		#endregion
 
@@ -86,6 +87,8 @@ namespace UFIDA.TelnoVo.TelnoVoDbAccess
 
 			// setuptime is stored as text, so rows sort and compare as strings, not as dates.
 			columns.Add(setuptime, typeof(string));
+
+			columns.Add(clienttype, typeof(string));
 
 
 

@@ -1027,7 +1027,7 @@ namespace UFIDA.TelnoVo.TelnoVoDbAccess
 					
 					if (end.Trim().Length>0)
 					{
-						strSql+="AND publishtime<=#"+end.Replace("#","")+"#";
+						strSql+=" AND publishtime<=#"+end.Replace("#","")+"#";
 					}
 
 					OleDbCommand cmd = conn.CreateCommand();

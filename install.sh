@@ -1,0 +1,38 @@
+#!/usr/bin/env bash
+# Lays out the install tree from the build output, as the Windows installer does (README.md).
+# Usage: bash install.sh [INSTALL]   (default ./INSTALL; run `dotnet build Spus.sln` first)
+set -e
+ROOT="$(cd "$(dirname "$0")" && pwd)"
+INSTALL="$(mkdir -p "${1:-$ROOT/INSTALL}" && cd "${1:-$ROOT/INSTALL}" && pwd)"
+REG="$INSTALL/registry"
+
+mkdir -p "$INSTALL/css/data" "$INSTALL/css/warehouse" "$INSTALL/css/backup"
+
+# programs and their libraries
+for part in 005_TelnoVoMsgBox 010_UFIDATelnoVoTelnoVoDbAccess; do
+  [ -d "$ROOT/$part/bin/Debug" ] && cp -r "$ROOT/$part/bin/Debug/." "$INSTALL/css/"
+done
+rm -f "$INSTALL"/css/*.pdb
+
+# the patch database
+[ -f "$INSTALL/css/data/sp.mdb" ] || sqlite3 "$INSTALL/css/data/sp.mdb" < "$ROOT/010_UFIDATelnoVoTelnoVoDbAccess/sp.sql"
+
+# HKLM\SOFTWARE\UFIDA\Spus\install (default) = INSTALL, in Mono's registry files
+mkdir -p "$REG/LocalMachine/software/ufida/spus/install"
+printf '<values><value name="" type="string">%s</value></values>' "$INSTALL" \
+  > "$REG/LocalMachine/software/ufida/spus/install/values.xml"
+
+# Common Files: \ufidaspus\css (also spelt \UFIDASPUS\css) with the shipped defaults
+mkdir -p /ufidaspus/css/SpusLog
+[ -e /UFIDASPUS ] || ln -s /ufidaspus /UFIDASPUS
+for f in ; do
+  [ -f "/ufidaspus/css/$(basename "$f")" ] || cp "$ROOT/$f" /ufidaspus/css/
+done
+
+# the environment of every start command and test
+cat > "$INSTALL/env.sh" <<EOF
+export MONO_IOMAP=all
+export MONO_REGISTRY_PATH="$REG"
+export SPUS_INSTALL="$INSTALL"
+EOF
+echo "installed in $INSTALL"

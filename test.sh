@@ -1,0 +1,21 @@
+#!/usr/bin/env bash
+# Builds everything, lays out the install tree, and runs all tests under mono and Xvfb.
+# Ends with the line "N passed, N failed".
+set -e
+ROOT="$(cd "$(dirname "$0")" && pwd)"
+cd "$ROOT"
+dotnet build Spus.sln -v q -nologo -clp:ErrorsOnly
+bash install.sh "$ROOT/INSTALL" >/dev/null
+. "$ROOT/INSTALL/env.sh"
+export SPUS_ROOT="$ROOT"
+RUNNER="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+cd "$ROOT/INSTALL/css"
+set +e
+xvfb-run -a -s "-screen 0 1280x1024x24" mono "$RUNNER" "$ROOT/tests/bin/Debug/Spus.Tests.dll" -parallel none -noshadow "$@" 2>&1 | tee "$ROOT/INSTALL/test.log"
+set -e
+SUMMARY=$(grep -E "^\s*=== TEST EXECUTION SUMMARY|Total: [0-9]+" "$ROOT/INSTALL/test.log" | grep -oE "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" | tail -1)
+TOTAL=$(echo "$SUMMARY" | sed -E 's/Total: ([0-9]+).*/\1/'); ERR=$(echo "$SUMMARY" | sed -E 's/.*Errors: ([0-9]+).*/\1/'); FAIL=$(echo "$SUMMARY" | sed -E 's/.*Failed: ([0-9]+)/\1/')
+SKIP=$(grep -oE "Skipped: [0-9]+" "$ROOT/INSTALL/test.log" | tail -1 | grep -oE "[0-9]+"); SKIP=${SKIP:-0}
+[ -n "$TOTAL" ] || { echo "0 passed, 1 failed"; exit 1; }
+echo "$((TOTAL - FAIL - ERR - SKIP)) passed, $((FAIL + ERR)) failed"
+[ "$FAIL" -eq 0 ] && [ "$ERR" -eq 0 ]
