@@ -9,8 +9,8 @@ REG="$INSTALL/registry"
 mkdir -p "$INSTALL/css/data" "$INSTALL/css/warehouse" "$INSTALL/css/backup"
 
 # programs and their libraries
-for part in 005_TelnoVoMsgBox 010_UFIDATelnoVoTelnoVoDbAccess; do
-  [ -d "$ROOT/$part/bin/Debug" ] && cp -r "$ROOT/$part/bin/Debug/." "$INSTALL/css/"
+for part in 005_TelnoVoMsgBox 010_UFIDATelnoVoTelnoVoDbAccess 011_UFIDATelnoVoTaskManage; do
+  [ -d "$ROOT/$part/bin/Debug" ] && cp -ru "$ROOT/$part/bin/Debug/." "$INSTALL/css/"
 done
 rm -f "$INSTALL"/css/*.pdb
 
@@ -25,7 +25,7 @@ printf '<values><value name="" type="string">%s</value></values>' "$INSTALL" \
 # Common Files: \ufidaspus\css (also spelt \UFIDASPUS\css) with the shipped defaults
 mkdir -p /ufidaspus/css/SpusLog
 [ -e /UFIDASPUS ] || ln -s /ufidaspus /UFIDASPUS
-for f in ; do
+for f in 011_UFIDATelnoVoTaskManage/SpusTask.xml; do
   [ -f "/ufidaspus/css/$(basename "$f")" ] || cp "$ROOT/$f" /ufidaspus/css/
 done
 

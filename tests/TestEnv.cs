@@ -32,6 +32,14 @@ namespace Spus.Tests
 			Run("bash", "\"" + Root + "/install.sh\" \"" + Install + "\"");
 		}
 
+		// Puts a shipped default configuration file back in place of the one in /ufidaspus/css.
+		public static string ShippedConfig(string shipped)
+		{
+			string target = "/ufidaspus/css/" + Path.GetFileName(shipped);
+			File.Copy(Root + "/" + shipped, target, true);
+			return target;
+		}
+
 		public static void Sql(string sql)
 		{
 			using (SqliteConnection conn = new SqliteConnection("Data Source=" + Db))
