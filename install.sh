@@ -14,6 +14,11 @@ for part in 005_TelnoVoMsgBox 010_UFIDATelnoVoTelnoVoDbAccess 011_UFIDATelnoVoTa
 done
 rm -f "$INSTALL"/css/*.pdb
 
+# the SpusInfoCenter web application (007) and its update tree
+mkdir -p "$INSTALL/css/web/bin" "$INSTALL/css/web/Updates/CSS/AppFiles" "$INSTALL/css/web/Updates/CSS/ConfigFiles"
+cp -u "$ROOT"/007_UFIDA/web/* "$INSTALL/css/web/"
+cp -u "$ROOT"/007_UFIDA/bin/Debug/*.dll "$INSTALL/css/web/bin/"
+
 # the patch database
 [ -f "$INSTALL/css/data/sp.mdb" ] || sqlite3 "$INSTALL/css/data/sp.mdb" < "$ROOT/010_UFIDATelnoVoTelnoVoDbAccess/sp.sql"
 

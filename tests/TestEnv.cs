@@ -1,6 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Security;
+using System.Text;
+using System.Xml;
 using Mono.Data.Sqlite;
 
 namespace Spus.Tests
@@ -38,6 +42,42 @@ namespace Spus.Tests
 			string target = "/ufidaspus/css/" + Path.GetFileName(shipped);
 			File.Copy(Root + "/" + shipped, target, true);
 			return target;
+		}
+
+		public const string LocalUrl = "http://127.0.0.1:8090/spusinfocenter/";
+		public const string UssUrl = "http://127.0.0.1:8091/spusinfocenter/";
+
+		// A SOAP 1.1 call; returns the text of the method's result element, or the fault's text.
+		public static string Soap(string url, string ns, string method, params string[] nameValues)
+		{
+			StringBuilder body = new StringBuilder();
+			for (int i = 0; i < nameValues.Length; i += 2)
+				body.Append("<" + nameValues[i] + ">" + SecurityElement.Escape(nameValues[i + 1]) + "</" + nameValues[i] + ">");
+			string envelope = "<?xml version='1.0' encoding='utf-8'?><soap:Envelope xmlns:soap='http://schemas.xmlsoap.org/soap/envelope/'>"
+				+ "<soap:Body><" + method + " xmlns='" + ns + "'>" + body + "</" + method + "></soap:Body></soap:Envelope>";
+			HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
+			req.Method = "POST";
+			req.ContentType = "text/xml; charset=utf-8";
+			req.Headers.Add("SOAPAction", "\"" + ns.TrimEnd('/') + "/" + method + "\"");
+			byte[] data = Encoding.UTF8.GetBytes(envelope);
+			using (Stream s = req.GetRequestStream())
+				s.Write(data, 0, data.Length);
+			string text;
+			try
+			{
+				using (WebResponse resp = req.GetResponse())
+				using (StreamReader r = new StreamReader(resp.GetResponseStream()))
+					text = r.ReadToEnd();
+			}
+			catch (WebException e)
+			{
+				using (StreamReader r = new StreamReader(e.Response.GetResponseStream()))
+					text = r.ReadToEnd();
+			}
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml(text);
+			XmlNode body1 = doc.DocumentElement.FirstChild.FirstChild;
+			return body1.LocalName == "Fault" ? body1.InnerText : body1.FirstChild == null ? "" : body1.FirstChild.InnerXml;
 		}
 
 		public static void Sql(string sql)
