@@ -30,7 +30,7 @@ printf '<values><value name="" type="string">%s</value></values>' "$INSTALL" \
 # Common Files: \ufidaspus\css (also spelt \UFIDASPUS\css) with the shipped defaults
 mkdir -p /ufidaspus/css/SpusLog
 [ -e /UFIDASPUS ] || ln -s /ufidaspus /UFIDASPUS
-for f in 011_UFIDATelnoVoTaskManage/SpusTask.xml; do
+for f in 003_UFIDATelnoVo/SpusConfig.xml 011_UFIDATelnoVoTaskManage/SpusTask.xml; do
   [ -f "/ufidaspus/css/$(basename "$f")" ] || cp "$ROOT/$f" /ufidaspus/css/
 done
 
