@@ -9,7 +9,7 @@ REG="$INSTALL/registry"
 mkdir -p "$INSTALL/css/data" "$INSTALL/css/warehouse" "$INSTALL/css/backup"
 
 # programs and their libraries
-for part in 005_TelnoVoMsgBox 010_UFIDATelnoVoTelnoVoDbAccess 011_UFIDATelnoVoTaskManage; do
+for part in 005_TelnoVoMsgBox 006_UFIDATelnoVo 010_UFIDATelnoVoTelnoVoDbAccess 011_UFIDATelnoVoTaskManage; do
   [ -d "$ROOT/$part/bin/Debug" ] && cp -ru "$ROOT/$part/bin/Debug/." "$INSTALL/css/"
 done
 rm -f "$INSTALL"/css/*.pdb

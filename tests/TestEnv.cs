@@ -80,6 +80,20 @@ namespace Spus.Tests
 			return body1.LocalName == "Fault" ? body1.InnerText : body1.FirstChild == null ? "" : body1.FirstChild.InnerXml;
 		}
 
+		public static string Warehouse { get { return Install + "/css/warehouse"; } }
+		public static string BackupFolder { get { return Install + "/css/backup"; } }
+
+		// Empties the patch store and the backup folder.
+		public static void EmptyStores()
+		{
+			foreach (string dir in new[] { Warehouse, BackupFolder })
+			{
+				if (Directory.Exists(dir))
+					Directory.Delete(dir, true);
+				Directory.CreateDirectory(dir);
+			}
+		}
+
 		public static void Sql(string sql)
 		{
 			using (SqliteConnection conn = new SqliteConnection("Data Source=" + Db))
