@@ -9,10 +9,11 @@ REG="$INSTALL/registry"
 mkdir -p "$INSTALL/css/data" "$INSTALL/css/warehouse" "$INSTALL/css/backup"
 
 # programs and their libraries
-for part in 005_TelnoVoMsgBox 006_UFIDATelnoVo 010_UFIDATelnoVoTelnoVoDbAccess 011_UFIDATelnoVoTaskManage; do
+for part in 004_UFIDATelnoVoSearchAndDownSpLib 005_TelnoVoMsgBox 006_UFIDATelnoVo 010_UFIDATelnoVoTelnoVoDbAccess 011_UFIDATelnoVoTaskManage; do
   [ -d "$ROOT/$part/bin/Debug" ] && cp -ru "$ROOT/$part/bin/Debug/." "$INSTALL/css/"
 done
 rm -f "$INSTALL"/css/*.pdb
+chmod +x "$INSTALL"/css/*.exe
 
 # the SpusInfoCenter web application (007) and its update tree
 mkdir -p "$INSTALL/css/web/bin" "$INSTALL/css/web/Updates/CSS/AppFiles" "$INSTALL/css/web/Updates/CSS/ConfigFiles"
@@ -30,7 +31,7 @@ printf '<values><value name="" type="string">%s</value></values>' "$INSTALL" \
 # Common Files: \ufidaspus\css (also spelt \UFIDASPUS\css) with the shipped defaults
 mkdir -p /ufidaspus/css/SpusLog
 [ -e /UFIDASPUS ] || ln -s /ufidaspus /UFIDASPUS
-for f in 003_UFIDATelnoVo/SpusConfig.xml 011_UFIDATelnoVoTaskManage/SpusTask.xml; do
+for f in 003_UFIDATelnoVo/SpusConfig.xml 003_UFIDATelnoVo/UfProductInfo.xml 011_UFIDATelnoVoTaskManage/SpusTask.xml; do
   [ -f "/ufidaspus/css/$(basename "$f")" ] || cp "$ROOT/$f" /ufidaspus/css/
 done
 

@@ -9,10 +9,11 @@ bash install.sh "$ROOT/INSTALL" >/dev/null
 . "$ROOT/INSTALL/env.sh"
 bash "$ROOT/web.sh" >/dev/null
 export SPUS_ROOT="$ROOT"
-RUNNER="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+# the runner sits in the program folder, so that each program finds its files beside its entry assembly
+cp -u "$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')"/xunit.runner.console/2.9.3/tools/net48/* "$ROOT/INSTALL/css/"
 cd "$ROOT/INSTALL/css"
 set +e
-xvfb-run -a -s "-screen 0 1280x1024x24" mono "$RUNNER" "$ROOT/tests/bin/Debug/Spus.Tests.dll" -parallel none -noshadow "$@" 2>&1 | tee "$ROOT/INSTALL/test.log"
+xvfb-run -a -s "-screen 0 1280x1024x24" mono xunit.console.exe "$ROOT/tests/bin/Debug/Spus.Tests.dll" -parallel none -noshadow -appdomains denied "$@" 2>&1 | tee "$ROOT/INSTALL/test.log"
 bash "$ROOT/web.sh" stop
 set -e
 SUMMARY=$(grep -E "^\s*=== TEST EXECUTION SUMMARY|Total: [0-9]+" "$ROOT/INSTALL/test.log" | grep -oE "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" | tail -1)

@@ -12,6 +12,12 @@ namespace Spus.Tests
 	// The install tree that test.sh laid out with install.sh, and a few ways to reset it.
 	static class TestEnv
 	{
+		// The programs run with the program folder as their working folder (README.md).
+		static TestEnv()
+		{
+			Environment.CurrentDirectory = Install + "/css";
+		}
+
 		public static string Root { get { return Environment.GetEnvironmentVariable("SPUS_ROOT"); } }
 		public static string Install { get { return Environment.GetEnvironmentVariable("SPUS_INSTALL"); } }
 		public static string Db { get { return Install + "/css/data/sp.mdb"; } }

@@ -1,7 +1,6 @@
 using System;
 using UFIDA.TelnoVo.TelnoVoServiceClient;
 using System.IO;
-using UFIDA.U8.Pub.WebDownloader;
 using UFIDA.U8.Pub.WebFileLoader;
 using System.Windows.Forms;
 using System.Xml;

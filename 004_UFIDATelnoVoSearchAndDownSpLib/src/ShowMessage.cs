@@ -199,7 +199,7 @@ namespace UFIDA.TelnoVo.SearchAndDownSpLib
 
                 XmlElement uElement = (XmlElement)cCfgDom.DocumentElement.SelectSingleNode("/configuration/css/othersetting/ussurl");
                 string postUrl = uElement.GetAttribute("value") + "/SpusInfoService.asmx";
-                TelnoVoServiceClient conncheck = new TelnoVoServiceClient(Convert.ToInt32(method), host, Convert.ToInt32(port), username, userpwd, requiredomain, domain, 2);
+                TelnoVoServiceClient.TelnoVoServiceClient conncheck = new TelnoVoServiceClient.TelnoVoServiceClient(Convert.ToInt32(method), host, Convert.ToInt32(port), username, userpwd, requiredomain, domain, 2);
                 // The link test waits up to 30000 ms.
                 conncheck.TimeOut = 30000;
                 if (conncheck.TestLink(postUrl))
@@ -422,7 +422,7 @@ namespace UFIDA.TelnoVo.SearchAndDownSpLib
 					string cExePath=System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
 					// Moves up one directory from the entry assembly's folder, where
 					// WebUpdateClient.exe is expected to be.
-					cExePath=cExePath.Substring(0,cExePath.LastIndexOf('\\'));
+					cExePath=System.IO.Path.GetDirectoryName(cExePath);
 					Process cProcess=Process.Start(cExePath+"\\WebUpdateClient.exe","menu");
 					CommonClass.AppExit(0);
 				}
