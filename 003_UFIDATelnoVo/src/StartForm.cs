@@ -848,7 +848,7 @@ namespace UFIDA.TelnoVo
                 string idomain = InternetSetting.Attributes.GetNamedItem("domain").Value.Trim();
 				try
 				{
-					TelnoVoServiceClient ssproxy= new TelnoVoServiceClient(method,host,port,iusername,iuserpwd,irequiredomain,idomain,1);
+					TelnoVoServiceClient.TelnoVoServiceClient ssproxy= new TelnoVoServiceClient.TelnoVoServiceClient(method,host,port,iusername,iuserpwd,irequiredomain,idomain,1);
 					ssproxy.TimeOut=30000;
 					string sresult1=ssproxy.GetUssListFromWebService();
 					XmlElement ussList = (XmlElement)myDoc.DocumentElement.SelectSingleNode("/configuration/css/othersetting/usslist");
@@ -918,7 +918,7 @@ namespace UFIDA.TelnoVo
                 {}
 
 				string strApplicationDirectory=Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
-                strApplicationDirectory = strApplicationDirectory.Substring(0, strApplicationDirectory.LastIndexOf('\\'));
+                strApplicationDirectory = Path.GetDirectoryName(strApplicationDirectory);
                 //更新UpdateConfig.xml文件
                 string config_file = strApplicationDirectory + "\\UpdateConfig.xml";
                 string urlUpdateClient = GetUpdateClientURl();

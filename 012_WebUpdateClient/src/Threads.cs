@@ -90,7 +90,7 @@ namespace WebUpdateClient
                 }
                 foreach (Process p in processes)
                 {
-                    listRunning.Add(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + "\\CSS\\" + p.ProcessName + ".exe");
+                    listRunning.Add(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + "\\css\\" + p.ProcessName + ".exe");
                     break;
                 }
                 foreach (Process p in processes)
@@ -150,9 +150,9 @@ namespace WebUpdateClient
 						string sType = CommonFunction.GetRequesType();
 						UpdateInfos info2 = upd.GetFileCompressed(info.targetpath, info.filepath.Replace("\\", "/"),sType);
 
-                        if (info.filepath.ToUpper() != "\\WEBUPDATECLIENT.EXE" &&
-                            info.filepath.ToUpper() != "\\SHARPZIPLIB.DLL" &&
-                                info.filepath.ToUpper() != "\\COMPRESSIONEXTENSION.DLL")
+                        if (info.filepath.ToUpper() != "WEBUPDATECLIENT.EXE" &&
+                            info.filepath.ToUpper() != "SHARPZIPLIB.DLL" &&
+                                info.filepath.ToUpper() != "COMPRESSIONEXTENSION.DLL")
 						{
 							if ( File.Exists( path ) )
 							{

@@ -17,7 +17,7 @@ namespace WebUpdateClient
 		private string _Domain;
 
         private int timeout=-1;
-        public int TimeOut { get { return timeout; } set { timeout = value; this.service.Timeout = -1; } }
+        public int TimeOut { get { return timeout; } set { timeout = value; this.service.Timeout = value; } }
 
 		public UpdateWebServiceClient ()
 		{

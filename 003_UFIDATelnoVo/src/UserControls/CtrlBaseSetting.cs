@@ -25,7 +25,7 @@ namespace UFIDA.TelnoVo.UserControls
 		private System.Windows.Forms.Label labelFtpWaring2;
 		private System.Windows.Forms.NumericUpDown txtThreadNumber;
 		private System.Windows.Forms.Label lblWebUpdate;
-		private UFIDA.TelnoVo.CtrlByDay ctrlDayWebUpdate;
+		private UFIDA.TelnoVo.UserControls.CtrlByDay ctrlDayWebUpdate;
 		private System.Windows.Forms.TextBox txtLocal;
 		private System.Windows.Forms.Button btDialog;
 		private System.Windows.Forms.Label label3;
@@ -98,7 +98,7 @@ namespace UFIDA.TelnoVo.UserControls
 			this.label3 = new System.Windows.Forms.Label();
 			this.txtBackupPath = new System.Windows.Forms.TextBox();
 			this.btnBrowseDialog = new System.Windows.Forms.Button();
-			this.ctrlDayWebUpdate = new UFIDA.TelnoVo.CtrlByDay();
+			this.ctrlDayWebUpdate = new UFIDA.TelnoVo.UserControls.CtrlByDay();
 			((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.txtThreadNumber)).BeginInit();
 			this.SuspendLayout();

@@ -1525,7 +1525,7 @@ namespace UFIDA.TelnoVo.UserControls
 		{
 			try
 			{
-				ShowSpInfo myss=new ShowSpInfo();
+				UFIDA.TelnoVo.SearchAndDownSpLib.ShowSpInfo myss=new UFIDA.TelnoVo.SearchAndDownSpLib.ShowSpInfo();
 
 				string mysubobject=theNode.Attributes.GetNamedItem("subobject").Value.Trim();
 				//ProductInfo
