@@ -51,6 +51,6 @@ cat > "$INSTALL/env.sh" <<EOF
 export MONO_IOMAP=all
 export MONO_REGISTRY_PATH="$REG"
 export SPUS_INSTALL="$INSTALL"
-export PATH="$ROOT/stubs/bin:\$PATH"
+export PATH="$ROOT/stubs/windows:\$PATH"
 EOF
 echo "installed in $INSTALL"
