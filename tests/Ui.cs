@@ -69,7 +69,8 @@ namespace Spus.Tests
 			return done();
 		}
 
-		// The texts of the message boxes shown so far, each answered with Answer.
+		// The texts of the message boxes (or the titles of other dialogs) shown so far, each answered
+		// with Answer (a dialog with OK).
 		public static readonly List<string> Shown = new List<string>();
 		public static DialogResult Answer = DialogResult.OK;
 		static Thread watcher;
@@ -92,14 +93,15 @@ namespace Spus.Tests
 					{
 						foreach (Form f in new List<Form>(EnumerateForms()))
 						{
-							if (f.GetType().Name != "MessageBoxForm" || !f.Visible || f.Tag as string == "answered")
+							bool box = f.GetType().Name == "MessageBoxForm";
+							if (!(box || f.Modal) || !f.Visible || f.Tag as string == "answered")
 								continue;
 							f.Tag = "answered";
 							f.BeginInvoke(new MethodInvoker(() =>
 							{
 								lock (Shown)
-									Shown.Add(Get<string>(f, "msgbox_text"));
-								f.DialogResult = Answer;
+									Shown.Add(box ? Get<string>(f, "msgbox_text") : f.Text);
+								f.DialogResult = box ? Answer : DialogResult.OK;
 							}));
 						}
 					}

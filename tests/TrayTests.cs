@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+using UFIDA.TelnoVo;
+using UFIDA.TelnoVo.TaskManage;
+using Xunit;
+
+namespace Spus.Tests
+{
+	// TelnoVo.exe's tray menu, through StartForm's own handlers, under Xvfb.
+	public class TrayTests : IDisposable
+	{
+		StartForm tray;
+
+		public TrayTests()
+		{
+			TestEnv.ShippedConfig("003_UFIDATelnoVo/SpusConfig.xml");
+			TestEnv.ShippedConfig("011_UFIDATelnoVoTaskManage/SpusTask.xml");
+			Ui.AnswerMessageBoxes(DialogResult.OK);
+			tray = new StartForm();
+		}
+
+		public void Dispose()
+		{
+			tray.Dispose();
+			TestEnv.Run("pkill", "-f TelnoVoMessager.exe");
+			TestEnv.Run("pkill", "-f WebUpdateClient.exe");
+		}
+
+		static bool Shown(string text)
+		{
+			lock (Ui.Shown)
+				return Ui.Shown.Contains(text);
+		}
+
+		[Fact]
+		public void StopAndStartSwitchTimersAndMenu()
+		{
+			new TaskManager().SetTriggerState("TelnoVoMessager.exe", "1", "1", "y", "30", "", "");
+			Ui.Click(tray, "menuStop_Click");
+			Assert.False(Ui.Get<Timer>(tray, "timer").Enabled);
+			Assert.False(StartForm.timerInterval.Enabled);
+			Assert.True(Ui.Get<MenuItem>(tray, "menuStart").Enabled);
+			Assert.False(Ui.Get<MenuItem>(tray, "menuStop").Enabled);
+			Assert.False(Ui.Get<MenuItem>(tray, "menuUpdate").Enabled);
+			Assert.True(Ui.Wait(() => Shown("星海U8自动更新服务已经停止！"), 10));
+
+			Ui.Click(tray, "menuStart_Click");
+			Assert.True(Ui.Get<Timer>(tray, "timer").Enabled);
+			Assert.True(StartForm.timerInterval.Enabled);
+			Assert.Equal(30 * 60000, StartForm.timerInterval.Interval);
+			Assert.False(Ui.Get<MenuItem>(tray, "menuStart").Enabled);
+			Assert.True(Ui.Get<MenuItem>(tray, "menuStop").Enabled);
+			Assert.True(Ui.Wait(() => Shown("自动更新服务端服务已经启动！"), 10));
+		}
+
+		[Fact]
+		public void UpdateNowStartsTheMessager()
+		{
+			Ui.Click(tray, "menuUpdate_Click");
+			Assert.True(Ui.Wait(() => TestEnv.Run("pgrep", "-af TelnoVoMessager.exe").Contains("TelnoVoMessager.exe 1"), 10));
+		}
+
+		[Fact]
+		public void StartupTickStoresServerListAndRunsOnStartTasks()
+		{
+			XmlDocument config = new XmlDocument();
+			config.Load("/ufidaspus/css/SpusConfig.xml");
+			((XmlElement)config.SelectSingleNode("//othersetting/usslist")).SetAttribute("value", "");
+			config.Save("/ufidaspus/css/SpusConfig.xml");
+			string marker = Path.Combine(Path.GetTempPath(), "spus-onstart-" + Guid.NewGuid());
+			XmlDocument tasks = new XmlDocument();
+			tasks.Load("/ufidaspus/css/SpusTask.xml");
+			XmlElement task = (XmlElement)tasks.SelectSingleNode("/spustasklist/css/task[@name='CheckUpdate']");
+			task.SetAttribute("applicationtorun", "/usr/bin/touch");
+			task.SetAttribute("parameters", marker);
+			((XmlElement)task.SelectSingleNode("trigger")).SetAttribute("type", "6");
+			tasks.Save("/ufidaspus/css/SpusTask.xml");
+
+			Ui.Click(tray, "timer1_Tick");
+			Assert.True(Ui.Wait(() => File.Exists(marker), 10));
+			Assert.True(Ui.Wait(() => File.ReadAllText("/ufidaspus/css/SpusConfig.xml").Contains("<usslist value=\"LocalUss\""), 30));
+			Assert.True(Ui.Get<Timer>(tray, "timer").Enabled);
+			File.Delete(marker);
+		}
+
+		[Fact]
+		public void UpgradeToolsWritesUpdateConfigAndStartsUpdater()
+		{
+			File.Copy(TestEnv.Root + "/012_WebUpdateClient/UpdateConfig.xml", TestEnv.Install + "/UpdateConfig.xml", true);
+			string text = File.ReadAllText(TestEnv.Install + "/UpdateConfig.xml").Replace(">CSS<", ">CSC<").Replace("8091/spusinfocenter/Update.asmx", "1/old");
+			File.WriteAllText(TestEnv.Install + "/UpdateConfig.xml", text);
+
+			Ui.Click(tray, "menuUpdateCss_Click");
+			XmlDocument config = new XmlDocument();
+			config.Load(TestEnv.Install + "/UpdateConfig.xml");
+			Assert.Equal("CSS", config.SelectSingleNode("/configuration/requesttype").InnerText);
+			Assert.Equal("http://127.0.0.1:8091/spusinfocenter/Update.asmx", config.SelectSingleNode("/configuration/requesturl").InnerText);
+			Assert.True(Ui.Wait(() => TestEnv.Run("pgrep", "-af WebUpdateClient.exe").Contains("WebUpdateClient.exe menu"), 10));
+		}
+
+		[Fact]
+		public void AboutOpensAndExitEndsTheLoop()
+		{
+			Ui.Click(tray, "menuAbout_Click");
+			Assert.True(Shown("关于"));
+
+			Timer exit = new Timer();
+			exit.Interval = 500;
+			exit.Tick += (s, e) => { exit.Stop(); Ui.Click(tray, "menuExit_Click"); };
+			exit.Start();
+			Application.Run(tray);
+			Assert.False(Ui.Get<NotifyIcon>(tray, "notifyIcon").Visible);
+			Assert.False(Ui.Get<Timer>(tray, "timer").Enabled);
+		}
+	}
+}
