@@ -1,9 +1,9 @@
 #!/usr/bin/env bash
 # Lays out the install tree from the build output, as the Windows installer does (README.md).
-# Usage: bash install.sh [INSTALL]   (default ./INSTALL; run `dotnet build Spus.sln` first)
+# Usage: bash install.sh [INSTALL]   (default ./install; run `dotnet build Spus.sln` first)
 set -e
 ROOT="$(cd "$(dirname "$0")" && pwd)"
-INSTALL="$(mkdir -p "${1:-$ROOT/INSTALL}" && cd "${1:-$ROOT/INSTALL}" && pwd)"
+INSTALL="$(mkdir -p "${1:-$ROOT/install}" && cd "${1:-$ROOT/install}" && pwd)"
 REG="$INSTALL/registry"
 
 mkdir -p "$INSTALL/css/data" "$INSTALL/css/warehouse" "$INSTALL/css/backup"

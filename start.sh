@@ -9,12 +9,12 @@ cd "$ROOT"
 dotnet build Spus.sln -v q -nologo -clp:ErrorsOnly >/dev/null
 bash install.sh >/dev/null
 bash web.sh
-. "$ROOT/INSTALL/env.sh"
+. "$ROOT/install/env.sh"
 PROGRAM="${1:-TelnoVo.exe}"; shift || true
 # the tray icon needs a system tray; under Xvfb there is none until one is started
 if [ "$PROGRAM" = TelnoVo.exe ] && ! pgrep -x trayer >/dev/null && ! pgrep -x stalonetray >/dev/null; then
   (trayer --edge bottom --align right --widthtype pixel --width 120 --height 24 >/dev/null 2>&1 &)
   sleep 1
 fi
-if [ "$PROGRAM" = WebUpdateClient.exe ]; then cd "$ROOT/INSTALL"; else cd "$ROOT/INSTALL/css"; fi
+if [ "$PROGRAM" = WebUpdateClient.exe ]; then cd "$ROOT/install"; else cd "$ROOT/install/css"; fi
 exec mono "$PROGRAM" "$@"

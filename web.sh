@@ -6,8 +6,8 @@
 # nginx passes the applications to fastcgi-mono-server4, one process per install folder.
 # Usage: bash web.sh [stop]   (after test.sh or install.sh)
 ROOT="$(cd "$(dirname "$0")" && pwd)"
-INSTALL="${SPUS_INSTALL:-$ROOT/INSTALL}"
-USS="$ROOT/USS"
+INSTALL="${SPUS_INSTALL:-$ROOT/install}"
+USS="$ROOT/uss"
 RUN="$ROOT/.run"
 mkdir -p "$RUN"
 

@@ -10,7 +10,7 @@ namespace Spus.Tests
 	// with files placed in its Updates/CSS tree.
 	public class WebUpdateClientTests : IDisposable
 	{
-		static readonly string Updates = TestEnv.Root + "/USS/css/web/Updates/CSS";
+		static readonly string Updates = TestEnv.Root + "/uss/css/web/Updates/CSS";
 		static readonly DateTime ServerTime = new DateTime(2030, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
 		public WebUpdateClientTests()
