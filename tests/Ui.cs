@@ -73,6 +73,8 @@ namespace Spus.Tests
 		// with Answer (a dialog with OK).
 		public static readonly List<string> Shown = new List<string>();
 		public static DialogResult Answer = DialogResult.OK;
+		// The file name typed into a file dialog.
+		public static string SaveAs;
 		static Thread watcher;
 
 		public static void AnswerMessageBoxes(DialogResult answer)
@@ -93,6 +95,18 @@ namespace Spus.Tests
 					{
 						foreach (Form f in new List<Form>(EnumerateForms()))
 						{
+							if (f.GetType().Name == "DialogForm" && SaveAs != null && f.Visible && f.Tag as string != "answered")
+							{
+								// a file dialog: the user types the file name and presses Save
+								f.Tag = "answered";
+								object dialog = Get<object>(f, "owner");
+								f.BeginInvoke(new MethodInvoker(() =>
+								{
+									Get<ComboBox>(dialog, "fileNameComboBox").Text = SaveAs;
+									Call(dialog, "OnClickOpenSaveButton", dialog, EventArgs.Empty);
+								}));
+								continue;
+							}
 							bool box = f.GetType().Name == "MessageBoxForm";
 							if (!(box || f.Modal) || !f.Visible || f.Tag as string == "answered")
 								continue;

@@ -247,7 +247,7 @@ namespace UFIDA.TelnoVo.UserControls
                 // Files>\UFIDASPUS\css\SpusLog\TelnoVoLog.log. A missing folder or file is
                 // reported in the text box, not thrown.
                 string spusLogDir = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"\UFIDASPUS\css\SpusLog";
-                string spusLogFileName = "TelnoVoLog.log";
+                string spusLogFileName = "TelnoVoLog.Log";
                 string spusLogPath = spusLogDir + @"\" + spusLogFileName;
                 int were = 1000;
                 if (!System.IO.Directory.Exists(spusLogDir))
