@@ -23,6 +23,11 @@ mkdir -p "$INSTALL/css/web/bin" "$INSTALL/css/web/Updates/CSS/AppFiles" "$INSTAL
 cp --remove-destination "$ROOT"/007_UFIDA/web/* "$INSTALL/css/web/"
 cp --remove-destination "$ROOT"/007_UFIDA/bin/Debug/*.dll "$INSTALL/css/web/bin/"
 
+# the SpusInfo web application (001)
+mkdir -p "$INSTALL/css/spusinfo/bin"
+cp --remove-destination "$ROOT"/001_SpusInfo/web/* "$INSTALL/css/spusinfo/"
+cp --remove-destination "$ROOT"/001_SpusInfo/bin/Debug/*.dll "$INSTALL/css/spusinfo/bin/"
+
 # the patch database
 [ -f "$INSTALL/css/data/sp.mdb" ] || sqlite3 "$INSTALL/css/data/sp.mdb" < "$ROOT/010_UFIDATelnoVoTelnoVoDbAccess/sp.sql"
 

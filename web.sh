@@ -1,9 +1,13 @@
 #!/usr/bin/env bash
 # Starts (or stops, with "stop") the web server on 127.0.0.1, as IIS does on Windows:
 #   http://127.0.0.1:8090  this server: /spusinfocenter (INSTALL/css/web), /UfidaSpusWarehouse (INSTALL/css/warehouse)
+#                          and /spusinfo (INSTALL/css/spusinfo)
 #   http://127.0.0.1:8091  the vendor's patch server stand-in: the same application in its own install
 #                          folder USS, its sp.mdb seeded from stubs/uss/ (README.md)
 # nginx passes the applications to fastcgi-mono-server4, one process per install folder.
+# SpusInfo asks a cloud address service over HTTP; that service cannot be reached here, so its process
+# gets http_proxy pointing at 127.0.0.1:8092, where nginx answers the service's path from the file
+# .run/cloud/GetHostAddress when a test has written one (README.md).
 # Usage: bash web.sh [stop]   (after test.sh or install.sh)
 ROOT="$(cd "$(dirname "$0")" && pwd)"
 INSTALL="${SPUS_INSTALL:-$ROOT/install}"
@@ -28,26 +32,32 @@ cp -u "$ROOT"/stubs/uss/warehouse/* "$USS/css/warehouse/"
 cp -u "$ROOT"/007_UFIDA/bin/Debug/*.dll "$USS/css/web/bin/"
 
 fastcgi() { # name, install folder, port, applications
-  ( export MONO_IOMAP=all MONO_REGISTRY_PATH="$2/registry"; cd "$2/css"
+  ( export MONO_IOMAP=all MONO_REGISTRY_PATH="$2/registry" http_proxy=http://127.0.0.1:8092; cd "$2/css"
     exec fastcgi-mono-server4 --socket=tcp:127.0.0.1:$3 --applications="$4" --logfile="$RUN/fastcgi-$1.log" --loglevels=Standard ) >"$RUN/fastcgi-$1.out" 2>&1 &
   echo $! > "$RUN/fastcgi-$1.pid"
 }
-fastcgi local "$INSTALL" 9090 "/spusinfocenter:$INSTALL/css/web"
+fastcgi local "$INSTALL" 9090 "/spusinfocenter:$INSTALL/css/web,/spusinfo:$INSTALL/css/spusinfo"
 fastcgi uss "$USS" 9091 "/spusinfocenter:$USS/css/web"
 
+app() { # url, fastcgi port, folder
+cat <<CONF
+    location $1/ {
+      fastcgi_pass 127.0.0.1:$2;
+      include /etc/nginx/fastcgi_params;
+      fastcgi_param PATH_INFO "";
+      fastcgi_param SCRIPT_FILENAME $3\$fastcgi_script_name;
+      fastcgi_read_timeout 300;
+    }
+CONF
+}
 site() { # port, fastcgi port, install folder
 cat <<CONF
   server {
     listen 127.0.0.1:$1;
     client_max_body_size 100m;
     location /UfidaSpusWarehouse/ { alias $3/css/warehouse/; }
-    location /spusinfocenter/ {
-      fastcgi_pass 127.0.0.1:$2;
-      include /etc/nginx/fastcgi_params;
-      fastcgi_param PATH_INFO "";
-      fastcgi_param SCRIPT_FILENAME $3/css/web\$fastcgi_script_name;
-      fastcgi_read_timeout 300;
-    }
+$(app /spusinfocenter $2 $3/css/web)
+$(app /spusinfo $2 $3/css/spusinfo)
   }
 CONF
 }
@@ -60,6 +70,10 @@ http {
   default_type application/octet-stream;
 $(site 8090 9090 "$INSTALL")
 $(site 8091 9091 "$USS")
+  server {
+    listen 127.0.0.1:8092;
+    location /ISD/Service/BoundAccountsService.svc/ { alias $RUN/cloud/; default_type text/xml; }
+  }
 }
 CONF
 nginx -c "$RUN/nginx.conf" -p "$RUN" -g "daemon on;"

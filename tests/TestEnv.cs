@@ -56,6 +56,13 @@ namespace Spus.Tests
 		// A SOAP 1.1 call; returns the text of the method's result element, or the fault's text.
 		public static string Soap(string url, string ns, string method, params string[] nameValues)
 		{
+			XmlNode response = SoapResponse(url, ns, method, nameValues);
+			return response.LocalName == "Fault" ? response.InnerText : response.FirstChild == null ? "" : response.FirstChild.InnerXml;
+		}
+
+		// A SOAP 1.1 call; returns the response element (or the fault).
+		public static XmlNode SoapResponse(string url, string ns, string method, params string[] nameValues)
+		{
 			StringBuilder body = new StringBuilder();
 			for (int i = 0; i < nameValues.Length; i += 2)
 				body.Append("<" + nameValues[i] + ">" + SecurityElement.Escape(nameValues[i + 1]) + "</" + nameValues[i] + ">");
@@ -82,8 +89,7 @@ namespace Spus.Tests
 			}
 			XmlDocument doc = new XmlDocument();
 			doc.LoadXml(text);
-			XmlNode body1 = doc.DocumentElement.FirstChild.FirstChild;
-			return body1.LocalName == "Fault" ? body1.InnerText : body1.FirstChild == null ? "" : body1.FirstChild.InnerXml;
+			return doc.DocumentElement.FirstChild.FirstChild;
 		}
 
 		public static string Warehouse { get { return Install + "/css/warehouse"; } }
