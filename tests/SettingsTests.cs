@@ -70,6 +70,15 @@ namespace Spus.Tests
 			((Button)form.menuBar.Controls[section].Controls[0].Controls[row]).PerformClick();
 		}
 
+		// The subscriptions page fills its lists on a worker thread.
+		CtrlSubSetting SubscriptionsPage()
+		{
+			Row(0, 2);
+			CtrlSubSetting page = form.ctrlSubSetting;
+			Assert.True(Ui.Wait(() => Ui.Get<ComboBox>(page, "comboVersion").Items.Count > 0 && Ui.Get<CheckedListBox>(page, "lstSubNodeList").Items.Count > 0, 10));
+			return page;
+		}
+
 		static string Config(string xpath)
 		{
 			XmlDocument doc = new XmlDocument();
@@ -160,8 +169,7 @@ namespace Spus.Tests
 		[Fact]
 		public void SubscriptionAddEnableSaveAndReopen()
 		{
-			Row(0, 2);
-			CtrlSubSetting page = form.ctrlSubSetting;
+			CtrlSubSetting page = SubscriptionsPage();
 			Ui.Click(page, "btToAdd_Click");
 			Ui.Get<TextBox>(page, "txtSubObject").Text = "";
 			Ui.Click(page, "btEdit_Click");
@@ -188,9 +196,8 @@ namespace Spus.Tests
 			Assert.Equal("n", ((XmlElement)doc.SelectSingleNode("//subscribinfo/sub[@subid='1']")).GetAttribute("enabled"));
 
 			Reopen();
-			Row(0, 2);
-			subs = Ui.Get<CheckedListBox>(form.ctrlSubSetting, "lstSubNodeList");
-			Assert.Contains("固定资产", subs.CheckedItems.Cast<object>().Select(i => i.ToString()));
+			subs = Ui.Get<CheckedListBox>(SubscriptionsPage(), "lstSubNodeList");
+			Assert.True(Ui.Wait(() => subs.CheckedItems.Cast<object>().Any(i => i.ToString() == "固定资产"), 10));
 		}
 
 		[Fact]
@@ -245,7 +252,7 @@ namespace Spus.Tests
 
 			// invalid input keeps the window open on the page at fault
 			form = Open();
-			Row(0, 2);
+			SubscriptionsPage();
 			Ui.Click(form.ctrlSubSetting, "btToAdd_Click");
 			Ui.Get<TextBox>(form.ctrlSubSetting, "txtSubObject").Text = "没有语言";
 			Ui.Get<CheckBox>(form.ctrlSubSetting, "chkCn").Checked = false;

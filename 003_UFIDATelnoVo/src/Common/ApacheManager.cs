@@ -23,11 +23,13 @@ namespace UFIDA.TelnoVo.Common
 			try
 			{
 				HttpWebRequest request=(HttpWebRequest)WebRequest.Create(WebUrl);
-				request.Timeout=3000;
+				request.Timeout=30000;
 				request.GetResponse().Close();
 			}
-			catch(WebException)
+			catch(WebException e)
 			{
+				if(e.Response!=null)
+					return;
 				string script=new SPHandle().GetInstallPath()+"/web.sh";
 				LogManager.WriteLogFile("启动Web服务器："+script);
 				Process.Start("bash","\""+script+"\"");
