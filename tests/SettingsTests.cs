@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using UFIDA.TelnoVo;
@@ -26,7 +27,7 @@ namespace Spus.Tests
 			TestEnv.FreshDatabase();
 			Ui.AnswerMessageBoxes(DialogResult.OK);
 			if (StartForm.timerInterval == null)
-				StartForm.timerInterval = new Timer();
+				StartForm.timerInterval = new System.Windows.Forms.Timer();
 			form = Open();
 		}
 
@@ -75,7 +76,9 @@ namespace Spus.Tests
 		{
 			Row(0, 2);
 			CtrlSubSetting page = form.ctrlSubSetting;
-			Assert.True(Ui.Wait(() => Ui.Get<ComboBox>(page, "comboVersion").Items.Count > 0 && Ui.Get<CheckedListBox>(page, "lstSubNodeList").Items.Count > 0, 10));
+			Assert.True(Ui.WaitQuiet(() => Ui.Get<ComboBox>(page, "comboVersion").Items.Count > 0 && Ui.Get<CheckedListBox>(page, "lstSubNodeList").Items.Count > 0
+				&& Ui.Get<CtrlTriView>(page, "ctrlTriView") != null, 10));
+			Thread.Sleep(500);
 			return page;
 		}
 
