@@ -78,6 +78,26 @@ namespace Spus.Tests
 		}
 
 		[Fact]
+		public void DotNetDllTaskStartsTheUpdaterCheck()
+		{
+			SetTriggerType("ExecUpdateClient", "6");
+			Task t = (Task)Assert.Single(new TaskManager().ScanTaskListOnSystemStart("css"));
+			Assert.Equal((short)TaskTypes.DotNetDll, t.TaskType);
+			t.Run();
+			Assert.True(Ui.Wait(() => File.ReadAllText("/ufidaspus/css/SpusLog/TelnoVoLog.Log").Contains("启动升级工具："), 5));
+			// the check runs to its end
+			Assert.True(Ui.Wait(() => TestEnv.Run("pgrep", "-f WebUpdateClient.exe").Trim() == "", 60));
+		}
+
+		void SetTriggerType(string task, string type)
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.Load(file);
+			((XmlElement)doc.SelectSingleNode("/spustasklist/css/task[@name='" + task + "']/trigger")).SetAttribute("type", type);
+			doc.Save(file);
+		}
+
+		[Fact]
 		public void OnSystemStartTaskRunsItsProgram()
 		{
 			string marker = Path.Combine(Path.GetTempPath(), "spus-task-" + Guid.NewGuid());
