@@ -48,6 +48,9 @@ namespace Spus.Tests
 		public void ClientReportsItsPatchesToThisServer()
 		{
 			TestEnv.FreshDatabase();
+			TestEnv.EmptyStores();
+			// the reporting client is a registered application server: the service backs up the database
+			new SPHandle().SaveServerInfo(new[] { "PC-REPORT" }, new[] { "1" });
 			TestEnv.Soap(TestEnv.LocalUrl + Service, "UFIDA", "GetSupsInfo", "queryXml",
 				Request("csccss", "<sp id='KB-U861-1-20240105-P1001' setuptime='2024-06-01 08:00:00'/><sp id='KB-U861-2-20240210-P1002' setuptime='2024-06-02 08:00:00'/>", "PC-REPORT"));
 			TestEnv.Soap(TestEnv.LocalUrl + Service, "UFIDA", "GetSupsInfo", "queryXml", Request("csccss", "", "PC-EMPTY"));
@@ -58,6 +61,7 @@ namespace Spus.Tests
 			Assert.Equal("2024-06-02 08:00:00", data.Tables["ClientInfo"].Rows[1]["setuptime"]);
 			Assert.Equal("PC-EMPTY|PC-REPORT", new SPHandle().GetAllClientName());
 			Assert.Empty(new SPHandle().GetClientSPInfo().Tables[0].Select("client='PC-EMPTY'"));
+			Assert.True(File.Exists(TestEnv.BackupFolder + "/backup/dbbackup.zip"));
 		}
 
 		[Fact]

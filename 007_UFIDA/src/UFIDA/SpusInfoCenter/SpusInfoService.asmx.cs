@@ -239,7 +239,7 @@ namespace UFIDA.SpusInfoCenter
 										logManager.WriteLogFile("正在准备备份补丁配置数据库文件。");
 									}
 									string modulesPath=this.GetCssInstallPath()+@"\css\";
-									Assembly InstallDLl=Assembly.LoadFrom((modulesPath+"TelnoVoSpBackup.dll"));
+									Assembly InstallDLl=Assembly.LoadFrom(System.IO.Path.GetFullPath(modulesPath+"TelnoVoSpBackup.dll"));
 									object InstallContainer=InstallDLl.CreateInstance("UFIDA.TelnoVo.BackupHelper");
 									Type InstallType=InstallContainer.GetType();
 									InstallType.InvokeMember("BackupDB",BindingFlags.InvokeMethod,null,InstallContainer,null);
