@@ -58,8 +58,13 @@ namespace Spus.Tests
 		[Fact]
 		public void UpdateNowStartsTheMessager()
 		{
+			string log = "/ufidaspus/css/SpusLog/SpusCscLog.Log";
+			Func<int> searches = () => File.Exists(log) ? File.ReadAllText(log).Split(new[] { "远程请求的XML:" }, StringSplitOptions.None).Length : 0;
+			int before = searches();
 			Ui.Click(tray, "menuUpdate_Click");
 			Assert.True(Ui.Wait(() => TestEnv.Run("pgrep", "-af TelnoVoMessager.exe").Contains("TelnoVoMessager.exe 1"), 10));
+			// the messager runs its search against the patch server
+			Assert.True(Ui.Wait(() => searches() > before, 30));
 		}
 
 		[Fact]
@@ -98,6 +103,8 @@ namespace Spus.Tests
 			Assert.Equal("CSS", config.SelectSingleNode("/configuration/requesttype").InnerText);
 			Assert.Equal("http://127.0.0.1:8091/spusinfocenter/Update.asmx", config.SelectSingleNode("/configuration/requesturl").InnerText);
 			Assert.True(Ui.Wait(() => TestEnv.Run("pgrep", "-af WebUpdateClient.exe").Contains("WebUpdateClient.exe menu"), 10));
+			// its window opens
+			Assert.NotEqual("", TestEnv.Run("timeout", "30 xdotool search --sync --name \"lorvifen U8 SPUS\"").Trim());
 		}
 
 		[Fact]

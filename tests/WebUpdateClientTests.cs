@@ -62,7 +62,7 @@ namespace Spus.Tests
 			Assert.True(check.WaitForExit(60000));
 			Assert.Equal(0, check.ExitCode);
 			Thread.Sleep(1000);
-			Assert.Contains("TelnoVoMessager.exe 10", TestEnv.Run("pgrep", "-af TelnoVoMessager.exe"));
+			Assert.Contains(TestEnv.Install + "/css/TelnoVoMessager.exe 10", TestEnv.Run("pgrep", "-af TelnoVoMessager.exe"));
 		}
 
 		[Fact]

@@ -770,7 +770,7 @@ namespace UFIDA.TelnoVo
 			try
 			{
 				LogManager.WriteLogFile("执行立即更新！");
-				string fileName=Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + @"\TelnoVoMessager.exe";
+				string fileName=Path.GetFullPath(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + @"\TelnoVoMessager.exe");
 				Process.Start(fileName,"1");
 			}
 			catch(Exception ex)
@@ -930,7 +930,7 @@ namespace UFIDA.TelnoVo
                 myElement = (XmlElement)myDoc.DocumentElement.SelectSingleNode("/configuration/requesturl");
                 myElement.InnerText = urlUpdateClient;
                 myDoc.Save(config_file);
-				string command=strApplicationDirectory+"\\WebUpdateClient.exe";
+				string command=Path.GetFullPath(strApplicationDirectory+"\\WebUpdateClient.exe");
 				Process.Start(command,"menu");
 			}
 			catch(Exception ex)

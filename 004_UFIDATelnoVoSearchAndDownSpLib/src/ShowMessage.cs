@@ -423,7 +423,7 @@ namespace UFIDA.TelnoVo.SearchAndDownSpLib
 					// Moves up one directory from the entry assembly's folder, where
 					// WebUpdateClient.exe is expected to be.
 					cExePath=System.IO.Path.GetDirectoryName(cExePath);
-					Process cProcess=Process.Start(cExePath+"\\WebUpdateClient.exe","menu");
+					Process cProcess=Process.Start(System.IO.Path.GetFullPath(cExePath+"\\WebUpdateClient.exe"),"menu");
 					CommonClass.AppExit(0);
 				}
 			}

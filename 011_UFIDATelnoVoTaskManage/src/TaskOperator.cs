@@ -19,7 +19,7 @@ namespace UFIDA.TelnoVo.TaskManage
 		/// </summary>
 		public string ExecUpdateClient()
 		{
-			string fileName=Path.GetDirectoryName(Assembly.GetEntryAssembly().Location)+@"\..\WebUpdateClient.exe";
+			string fileName=Path.GetFullPath(Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location)),"WebUpdateClient.exe"));
 			Process.Start(fileName);
 			LogManager.WriteLogFile("TaskOperator","启动升级工具："+fileName);
 			return "任务已经成功启动："+fileName;

@@ -90,7 +90,7 @@ namespace WebUpdateClient
                 }
                 foreach (Process p in processes)
                 {
-                    listRunning.Add(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + "\\css\\" + p.ProcessName + ".exe");
+                    listRunning.Add(Path.GetFullPath(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + "\\css\\" + p.ProcessName + ".exe"));
                     break;
                 }
                 foreach (Process p in processes)

@@ -154,7 +154,7 @@ namespace WebUpdateClient
 					}
 					else
 					{
-						sPath = Application.StartupPath + "\\css\\TelnoVoMessager.exe" ;
+						sPath = Path.GetFullPath( Application.StartupPath + "\\css\\TelnoVoMessager.exe" ) ;
 					} 
   
 					Process.Start ( sPath, "10" ) ;
