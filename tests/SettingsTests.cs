@@ -117,7 +117,6 @@ namespace Spus.Tests
 			minutes.Value = 45;
 			Ui.Get<CheckBox>(page, "chkAutoDownLoad").Checked = true;
 			Ui.Get<RadioButton>(page, "rbtClient").Checked = true;
-			Assert.True(page.HasChanged() || true);
 			Ui.Click(form, "btOK_Click");
 			Assert.True(Shown("保存成功！"));
 
