@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Builds everything, lays out the install tree, and runs all tests under mono and Xvfb.
-# Ends with the line "N passed, N failed".
+# Ends with the line "N passed, N failed"; a run that hangs (a window that stops answering) is stopped after 15 minutes.
 set -e
 ROOT="$(cd "$(dirname "$0")" && pwd)"
 cd "$ROOT"
@@ -13,7 +13,7 @@ export SPUS_ROOT="$ROOT"
 cp -u "$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')"/xunit.runner.console/2.9.3/tools/net48/* "$ROOT/install/css/"
 cd "$ROOT/install/css"
 set +e
-xvfb-run -a -s "-screen 0 1280x1024x24" mono xunit.console.exe "$ROOT/tests/bin/Debug/Spus.Tests.dll" -parallel none -noshadow -appdomains denied "$@" 2>&1 | tee "$ROOT/install/test.log"
+timeout 900 xvfb-run -a -s "-screen 0 1280x1024x24" mono xunit.console.exe "$ROOT/tests/bin/Debug/Spus.Tests.dll" -parallel none -noshadow -appdomains denied "$@" 2>&1 | tee "$ROOT/install/test.log"
 bash "$ROOT/web.sh" stop
 set -e
 SUMMARY=$(grep -E "^\s*=== TEST EXECUTION SUMMARY|Total: [0-9]+" "$ROOT/install/test.log" | grep -oE "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" | tail -1)

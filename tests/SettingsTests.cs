@@ -71,15 +71,23 @@ namespace Spus.Tests
 			((Button)form.menuBar.Controls[section].Controls[0].Controls[row]).PerformClick();
 		}
 
-		// The subscriptions page fills its lists on a worker thread.
+		// The subscriptions page fills its lists from the window's message loop.
 		CtrlSubSetting SubscriptionsPage()
 		{
 			Row(0, 2);
 			CtrlSubSetting page = form.ctrlSubSetting;
-			Assert.True(Ui.WaitQuiet(() => Ui.Get<ComboBox>(page, "comboVersion").Items.Count > 0 && Ui.Get<CheckedListBox>(page, "lstSubNodeList").Items.Count > 0
+			Assert.True(Ui.Wait(() => Ui.Get<ComboBox>(page, "comboVersion").Items.Count > 0 && Ui.Get<CheckedListBox>(page, "lstSubNodeList").Items.Count > 0
 				&& Ui.Get<CtrlTriView>(page, "ctrlTriView") != null, 10));
-			Thread.Sleep(500);
+			Answers();
 			return page;
+		}
+
+		// The window's thread runs what is queued to it, after all that was queued before.
+		void Answers()
+		{
+			bool answered = false;
+			form.BeginInvoke(new MethodInvoker(() => answered = true));
+			Assert.True(Ui.Wait(() => answered, 10));
 		}
 
 		static string Config(string xpath)
@@ -185,6 +193,7 @@ namespace Spus.Tests
 			foreach (string box in new[] { "chkCn", "chkTw", "chkUs", "chkType1", "chkType2", "chkType3", "chkClient", "chkDbServer", "chkAppServer", "chkP1", "chkP2", "chkP3" })
 				Ui.Get<CheckBox>(page, box).Checked = box == "chkCn" || box == "chkType1" || box == "chkClient" || box == "chkP1";
 			Ui.Click(page, "btEdit_Click");
+			Answers();
 			CheckedListBox subs = Ui.Get<CheckedListBox>(page, "lstSubNodeList");
 			int added = subs.Items.Cast<object>().ToList().FindIndex(i => i.ToString() == "固定资产");
 			Assert.True(added >= 0);
@@ -200,6 +209,48 @@ namespace Spus.Tests
 			Reopen();
 			subs = Ui.Get<CheckedListBox>(SubscriptionsPage(), "lstSubNodeList");
 			Assert.True(Ui.Wait(() => subs.CheckedItems.Cast<object>().Any(i => i.ToString() == "固定资产"), 10));
+		}
+
+		// The tray's 服务端工具 opens the window; 补丁订阅 fills its list, combos and tree, then the user goes
+		// to the 订阅 tab, back to 已有订阅 and on to 其它设置. The window's own thread runs it all.
+		[Fact]
+		public void SubscriptionsPageLeavesTheWindowAnswering()
+		{
+			CloseWithout();
+			Exception error = null;
+			Thread user = new Thread(() =>
+			{
+				try
+				{
+					using (StartForm tray = new StartForm())
+					{
+						GloableVariables.isActive = false;
+						Ui.Click(tray, "menuSetting_Click");
+						form = Application.OpenForms.OfType<SettingForm>().Single();
+						CtrlSubSetting page = SubscriptionsPage();
+						page.tabControl1.SelectedIndex = 1;
+						Answers();
+						page.tabControl1.SelectedIndex = 0;
+						Answers();
+						Row(0, 3);
+						Answers();
+						Assert.Same(form.ctrlBaseSetting, form.pnlMain.Controls[0]);
+						CloseWithout();
+					}
+				}
+				catch (Exception e)
+				{
+					error = e;
+				}
+			});
+			user.IsBackground = true;
+			user.Start();
+			if (!user.Join(30000))
+			{
+				form = null;
+				Assert.Fail("the settings window stopped answering");
+			}
+			Assert.Null(error);
 		}
 
 		[Fact]

@@ -69,16 +69,6 @@ namespace Spus.Tests
 			return done();
 		}
 
-		// Waits without pumping messages, while another thread of the page's own works on its controls
-		// (Mono's X11 driver is not safe to enter from two threads at once).
-		public static bool WaitQuiet(Func<bool> done, int seconds)
-		{
-			DateTime end = DateTime.Now.AddSeconds(seconds);
-			while (!done() && DateTime.Now < end)
-				Thread.Sleep(50);
-			return done();
-		}
-
 		// The texts of the message boxes (or the titles of other dialogs) shown so far, each answered
 		// with Answer (a dialog with OK).
 		public static readonly List<string> Shown = new List<string>();

@@ -861,11 +861,10 @@ namespace UFIDA.TelnoVo.UserControls
             }
 			try
 			{
-				// Filling the list and combos runs on a worker thread. Exceptions thrown inside
+				// Filling the list and combos is queued to the UI thread. Exceptions thrown inside
 				// InitMyTree are not caught by this try block.
 				ThreadStart th=new ThreadStart(InitMyTree);
-				Thread th1=new Thread(th);
-				th1.Start();
+				BeginInvoke(th);
 			}
 			catch(System.Exception ex)
 			{
@@ -1125,7 +1124,7 @@ namespace UFIDA.TelnoVo.UserControls
                         GloableVariables.ConfigDom.PreserveWhitespace = true;
                         MessageBox.Show("增加订阅信息成功！", "自动更新服务端", MessageBoxButtons.OK, MessageBoxIcon.Information);
                         // Moving to tab 0 fires tabControl1_SelectedIndexChanged, which reloads
-                        // the list on a worker thread.
+                        // the list on the UI thread.
                         tabControl1.SelectedIndex = 0;
                         //增加订阅信息成功，跳转到已有订阅界面
                     }
@@ -1578,10 +1577,9 @@ namespace UFIDA.TelnoVo.UserControls
 				ShrinkShow();
 				if(tabControl1.SelectedIndex==0)
 				{
-					// FillLst runs on a separate thread on each return to the list tab.
+					// FillLst is queued to the UI thread on each return to the list tab.
 					ThreadStart th=new ThreadStart(FillLst);
-					Thread th1=new Thread(th);
-					th1.Start();
+					BeginInvoke(th);
 				}
 				else
 				{
