@@ -51,11 +51,25 @@ done
 # the web server's start script in the install folder (web.sh, README.md)
 printf '#!/usr/bin/env bash\nSPUS_INSTALL="%s" exec bash "%s/web.sh" "$@"\n' "$INSTALL" "$ROOT" > "$INSTALL/web.sh"
 
+# the forms' font 宋体: fontconfig draws it with a Chinese font (Debian's fonts-droid-fallback); the Chinese
+# captions in the default font (DejaVu Sans here) take the lower AR PL UMing (fonts-arphic-uming), so that
+# they fit the 22-pixel buttons
+cat > "$INSTALL/fonts.conf" <<EOF
+<?xml version="1.0"?>
+<!DOCTYPE fontconfig SYSTEM "fonts.dtd">
+<fontconfig>
+  <include>/etc/fonts/fonts.conf</include>
+  <alias binding="same"><family>宋体</family><prefer><family>Droid Sans Fallback</family></prefer></alias>
+  <alias binding="same"><family>DejaVu Sans</family><prefer><family>DejaVu Sans</family><family>AR PL UMing CN</family></prefer></alias>
+</fontconfig>
+EOF
+
 # the environment of every start command and test
 cat > "$INSTALL/env.sh" <<EOF
 export MONO_IOMAP=all
 export MONO_REGISTRY_PATH="$REG"
 export SPUS_INSTALL="$INSTALL"
+export FONTCONFIG_FILE="$INSTALL/fonts.conf"
 export PATH="$ROOT/stubs/windows:\$PATH"
 EOF
 echo "installed in $INSTALL"
