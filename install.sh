@@ -48,6 +48,10 @@ for f in 003_UFIDATelnoVo/SpusConfig.xml 003_UFIDATelnoVo/UfProductInfo.xml 003_
   [ -f "/ufidaspus/css/$(basename "$f")" ] || cp "$ROOT/$f" /ufidaspus/css/
 done
 
+# the pages save the folders in lower case (CtrlBaseSetting): that spelling of the install folder leads to it
+LOWER="$(echo "$INSTALL" | tr '[:upper:]' '[:lower:]')"
+[ -e "$LOWER" ] || { mkdir -p "$(dirname "$LOWER")"; ln -s "$INSTALL" "$LOWER"; }
+
 # the web server's start script in the install folder (web.sh, README.md)
 printf '#!/usr/bin/env bash\nSPUS_INSTALL="%s" exec bash "%s/web.sh" "$@"\n' "$INSTALL" "$ROOT" > "$INSTALL/web.sh"
 

@@ -4,7 +4,8 @@
 #                          and /spusinfo (INSTALL/css/spusinfo)
 #   http://127.0.0.1:8091  the vendor's patch server stand-in: the same application in its own install
 #                          folder USS, its sp.mdb seeded from stubs/uss/ (README.md)
-# nginx passes the applications to fastcgi-mono-server4, one process per install folder.
+# nginx passes the applications to fastcgi-mono-server4, one process per install folder; its workers run as the
+# user who starts it, so that they read the install tree wherever the checkout lies.
 # SpusInfo asks a cloud address service over HTTP; that service cannot be reached here, so its process
 # gets http_proxy pointing at 127.0.0.1:8092, where nginx answers the service's path from the file
 # .run/cloud/GetHostAddress when a test has written one (README.md).
@@ -62,6 +63,7 @@ $(app /spusinfo $2 $3/css/spusinfo)
 CONF
 }
 cat > "$RUN/nginx.conf" <<CONF
+user $(id -un);
 pid $RUN/nginx.pid;
 error_log $RUN/nginx-error.log;
 events { worker_connections 64; }

@@ -35,10 +35,13 @@ namespace Spus.Tests
 			}
 		}
 
-		// A new, empty sp.mdb, made by the install script.
+		// A new, empty sp.mdb, made by the install script; earlier restores' copies (sp.mdb.<time>.bak) go,
+		// so that a restore within the same second as one in another test finds no copy of its name.
 		public static void FreshDatabase()
 		{
 			File.Delete(Db);
+			foreach (string copy in Directory.GetFiles(Path.GetDirectoryName(Db), "sp.mdb.*.bak"))
+				File.Delete(copy);
 			Run("bash", "\"" + Root + "/install.sh\" \"" + Install + "\"");
 		}
 
