@@ -145,6 +145,8 @@ namespace Spus.Tests
 				"http://127.0.0.1:8091/UfidaSpusWarehouse/KB-U861-3-20240315-P1003.msi", spXml) };
 			progress.Show();
 			Assert.True(Ui.Wait(() => { lock (Ui.Shown) return Ui.Shown.Contains("下载完毕!"); }, 60), string.Join("|", Ui.Shown));
+			// OK on it ends the program: the window closes (and logs, reading SpusConfig.xml, as it goes)
+			Assert.True(Ui.Wait(() => progress.IsDisposed, 10));
 
 			Assert.Equal(File.ReadAllText(TestEnv.Root + "/stubs/uss/warehouse/KB-U861-3-20240315-P1003.msi"), File.ReadAllText(TestEnv.Warehouse + "/KB-U861-3-20240315-P1003.msi"));
 			Assert.True(new SPHandle().IsInDb("KB-U861-3-20240315-P1003"));

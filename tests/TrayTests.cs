@@ -85,7 +85,9 @@ namespace Spus.Tests
 
 			Ui.Click(tray, "timer1_Tick");
 			Assert.True(Ui.Wait(() => File.Exists(marker), 10));
-			Assert.True(Ui.Wait(() => File.ReadAllText("/ufidaspus/css/SpusConfig.xml").Contains("<usslist value=\"LocalUss\""), 30));
+			// read without keeping the tray's thread from saving the file meanwhile
+			Func<string> saved = () => { using (StreamReader r = new StreamReader(new FileStream("/ufidaspus/css/SpusConfig.xml", FileMode.Open, FileAccess.Read, FileShare.ReadWrite))) return r.ReadToEnd(); };
+			Assert.True(Ui.Wait(() => saved().Contains("<usslist value=\"LocalUss\""), 30));
 			Assert.True(Ui.Get<Timer>(tray, "timer").Enabled);
 			File.Delete(marker);
 		}
