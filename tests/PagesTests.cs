@@ -48,19 +48,31 @@ namespace Spus.Tests
 
 			string report = Path.Combine(Path.GetTempPath(), "spus-report-" + Guid.NewGuid() + ".xls");
 			Ui.SaveAs = report;
+			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
 			try
 			{
+				// a culture whose dates have slashes
+				System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("zh-CN");
 				Ui.Click(page, "button1_Click");
 				Assert.True(Ui.Wait(() => Shown("生成补丁更新报告成功！"), 10));
+				Assert.StartsWith("客户端补丁更新报告", Ui.Suggested);
+				Assert.DoesNotContain("/", Ui.Suggested);
 				string[] lines = File.ReadAllLines(report);
 				Assert.Equal(new[] { "客户端信息", "补丁信息", "客户端补丁安装情况" }, lines.Where(l => l.Length > 0 && !l.Contains("\t")).ToArray());
 				Assert.Contains("PC1\t" + Kb + "\t2024-06-01 08:00:00", lines);
 			}
 			finally
 			{
+				System.Threading.Thread.CurrentThread.CurrentCulture = culture;
 				Ui.SaveAs = null;
 				File.Delete(report);
 			}
+
+			// a client with only ERP patches: the previous client's list goes
+			TestEnv.Sql("INSERT INTO ClientInfo VALUES('PC3','U8ERP-1','2024-06-01 08:00:00','SP')");
+			Ui.Click(page, "btFresh_Click");
+			Ui.Get<ComboBox>(page, "cmbClient").SelectedItem = "PC3";
+			Assert.Equal("", Ui.Get<TextBox>(page, "txtView").Text);
 		}
 
 		[Fact]

@@ -143,6 +143,13 @@ namespace Spus.Tests
 			Assert.Equal(45, Ui.Get<NumericUpDown>(Ui.Get<CtrlByTime>(page, "ctrlByTime"), "txtMin").Value);
 			Assert.True(Ui.Get<RadioButton>(page, "rbtClient").Checked);
 			Assert.False(page.HasChanged());
+
+			// timed checks off: the scheduled search stops as well
+			Ui.Get<CheckBox>(page, "chkOnTime").Checked = false;
+			Ui.Click(form, "btOK_Click");
+			new TaskManager().CalculateRunTime(ref interval);
+			Assert.Equal(0, interval);
+			Assert.False(StartForm.timerInterval.Enabled);
 		}
 
 		[Fact]
@@ -253,6 +260,24 @@ namespace Spus.Tests
 			Assert.Null(error);
 		}
 
+		// The subscriptions page with a single version in the product information, then with none.
+		[Fact]
+		public void SubscriptionsPageWithOneVersionOrNoProductInfo()
+		{
+			XmlDocument info = new XmlDocument();
+			info.Load("/ufidaspus/css/UfProductInfo.xml");
+			XmlNode second = info.SelectNodes("//product[@standardcode='u8']/version")[1];
+			second.ParentNode.RemoveChild(second);
+			info.Save("/ufidaspus/css/UfProductInfo.xml");
+			Assert.Equal(0, Ui.Get<ComboBox>(SubscriptionsPage(), "comboVersion").SelectedIndex);
+
+			File.Delete("/ufidaspus/css/UfProductInfo.xml");
+			Reopen();
+			Row(0, 2);
+			Assert.True(Ui.Wait(() => { lock (Ui.Shown) return Ui.Shown.Any(t => t.StartsWith("初始化模块树的过程中出现异常！")); }, 10));
+			Assert.True(form.Visible);
+		}
+
 		[Fact]
 		public void OtherSettingsSaveAndReopen()
 		{
@@ -266,7 +291,10 @@ namespace Spus.Tests
 			Ui.Get<TextBox>(page, "txtBackupPath").Text = backup;
 			CtrlByDay upgradeTime = Ui.Get<CtrlByDay>(page, "ctrlDayWebUpdate");
 			upgradeTime.SetValue("6", "30");
-			Ui.Click(form, "btOK_Click");
+			// the backup folders are opened to the web server's accounts, keeping their other rights
+			string[] calls = TestEnv.CommandCalls("cacls", () => Ui.Click(form, "btOK_Click"));
+			Assert.Equal(2, calls.Length);
+			Assert.All(calls, c => Assert.EndsWith(" /E /G IIS_IUSRS:C", c));
 
 			Assert.Equal("12", Config("//othersetting/threadnum/@value"));
 			Assert.Equal(backup.ToLower(), Config("//othersetting/backuppath/@value"));
@@ -289,6 +317,12 @@ namespace Spus.Tests
 			Ui.Click(form, "btHelp_Click");
 			// no help viewer here: Mono's Help reports it, where Windows' throws into the page's own message
 			Assert.Contains(Ui.Shown, t => t.StartsWith("加载帮助文档失败！") || t.Contains("help viewer could not load"));
+
+			// no leaves the saved settings as they were
+			Ui.Get<CheckBox>(form.ctrlUpdateSetting, "chkOpenWindow").Checked = true;
+			CloseWithout();
+			Assert.Equal("n", Config("//updatesetting/@updateonreset"));
+			form = Open();
 
 			// cancel keeps the window open, yes saves
 			Ui.Get<CheckBox>(form.ctrlUpdateSetting, "chkOpenWindow").Checked = true;

@@ -35,6 +35,30 @@ namespace Spus.Tests
 			}
 		}
 
+		// Runs the action with a command of this name ahead of the stand-ins on PATH; returns the
+		// arguments of each call the action made to it, a line a call.
+		public static string[] CommandCalls(string name, Action action)
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "spus-command-" + Guid.NewGuid());
+			Directory.CreateDirectory(dir);
+			File.WriteAllText(dir + "/" + name, "#!/bin/sh\nprintf '%s\\n' \"$*\" >> \"$0.log\"\nread -r _ || true\n");
+			Run("chmod", "+x \"" + dir + "/" + name + "\"");
+			string path = Environment.GetEnvironmentVariable("PATH");
+			Environment.SetEnvironmentVariable("PATH", dir + ":" + path);
+			try
+			{
+				action();
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PATH", path);
+			}
+			string log = dir + "/" + name + ".log";
+			string[] calls = File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+			Directory.Delete(dir, true);
+			return calls;
+		}
+
 		// A new, empty sp.mdb, made by the install script; earlier restores' copies (sp.mdb.<time>.bak) go,
 		// so that a restore within the same second as one in another test finds no copy of its name.
 		public static void FreshDatabase()

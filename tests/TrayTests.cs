@@ -109,6 +109,31 @@ namespace Spus.Tests
 			Assert.NotEqual("", TestEnv.Run("timeout", "30 xdotool search --sync --name \"lorvifen U8 SPUS\"").Trim());
 		}
 
+		// At start the tray opens its database and backup folders to the web server's accounts with
+		// cacls, keeping the folders' other rights.
+		[Fact]
+		public void StartGivesTheWebServerChangeRightsOnly()
+		{
+			string[] calls = TestEnv.CommandCalls("cacls", () => Ui.Click(tray, "StartForm_Load"));
+			Assert.Equal(3, calls.Length);
+			Assert.Contains(calls, c => c.Contains("sp.mdb"));
+			Assert.All(calls, c => Assert.EndsWith(" /E /G IIS_IUSRS:C", c));
+		}
+
+		// The tray's commands: a child that fills its error stream and reads its input to the end
+		// still gives its output back.
+		[Fact]
+		public void CommandDrainsErrorsAndEndsInput()
+		{
+			Type command = typeof(StartForm).Assembly.GetType("UFIDA.TelnoVo.Command");
+			string output = null;
+			System.Threading.Thread run = new System.Threading.Thread(() => output = (string)Ui.Call(command, "Execute", "bash", "-c \"head -c 200000 /dev/zero >&2; cat; echo done\"", "y"));
+			run.IsBackground = true;
+			run.Start();
+			Assert.True(run.Join(20000), "the command did not end");
+			Assert.Equal("y\ndone\n", output);
+		}
+
 		[Fact]
 		public void AboutOpensAndExitEndsTheLoop()
 		{

@@ -73,8 +73,9 @@ namespace Spus.Tests
 		// with Answer (a dialog with OK).
 		public static readonly List<string> Shown = new List<string>();
 		public static DialogResult Answer = DialogResult.OK;
-		// The file name typed into a file dialog.
+		// The file name typed into a file dialog, and the one the dialog suggested before.
 		public static string SaveAs;
+		public static string Suggested;
 		static Thread watcher;
 
 		public static void AnswerMessageBoxes(DialogResult answer)
@@ -102,6 +103,7 @@ namespace Spus.Tests
 								object dialog = Get<object>(f, "owner");
 								f.BeginInvoke(new MethodInvoker(() =>
 								{
+									Suggested = Get<ComboBox>(dialog, "fileNameComboBox").Text;
 									Get<ComboBox>(dialog, "fileNameComboBox").Text = SaveAs;
 									Call(dialog, "OnClickOpenSaveButton", dialog, EventArgs.Empty);
 								}));

@@ -4,7 +4,7 @@ namespace UFIDA.TelnoVo
 {
 	/// <summary>
 	/// Runs an external program hidden, writes comfirm as one line to its stdin if it is not null,
-	/// and returns everything written to stdout; stderr is redirected but never read.
+	/// then closes its stdin, and returns everything written to stdout; stderr is read and dropped.
 	/// </summary>
 	class Command
 	{
@@ -20,8 +20,10 @@ namespace UFIDA.TelnoVo
 			process.StartInfo.CreateNoWindow = true;
 
 			process.Start();
+			process.BeginErrorReadLine();
 			if(comfirm!=null)
 				process.StandardInput.WriteLine(comfirm);
+			process.StandardInput.Close();
 
 			string output = process.StandardOutput.ReadToEnd();
 			process.WaitForExit();

@@ -51,12 +51,8 @@ namespace UFIDA.TelnoVo
 		{
 			try
 			{
-				// Validates and writes the configuration to disk every time the form is disposed.
-				// If a page fails validation, the page is only switched and the disk write still
-				// happens. An exception here skips base.Dispose, because both calls share one try
-				// block.
-				SaveToMemory();
-				SaveToDisk();
+				// Nothing is saved here: the Closing handler has already asked the user, and
+				// writes only when the answer is yes.
 				if( disposing ) 
 				{
 					if(components != null)
@@ -593,7 +589,10 @@ namespace UFIDA.TelnoVo
 			{
 				GloableVariables.ConfigDom.Save (System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonProgramFiles) + @"\ufidaspus\css\SpusConfig.xml");
 				//Spus数据库更新
-				SaveRegServerInfo();
+				if(null != ctrlRegServer && !SaveRegServerInfo())
+				{
+					throw new Exception("注册服务器信息保存到数据库失败！");
+				}
 				if(null != ctrlBaseSetting)
 				{
 					ctrlBaseSetting.SaveWebUpdateTime();
@@ -729,8 +728,7 @@ namespace UFIDA.TelnoVo
 		/// <summary>
 		/// Resets the form for its next opening: state flags are reset and the cached pages are
 		/// dropped, so they are rebuilt from the configuration. The setup check, client view, patch
-		/// management, export, import and server registration pages are kept. Dispose still runs
-		/// its own validate-and-save pass after this.
+		/// management, export, import and server registration pages are kept.
 		/// </summary>
 		private void ExitNoSave()
 		{

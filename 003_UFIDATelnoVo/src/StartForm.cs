@@ -358,7 +358,7 @@ namespace UFIDA.TelnoVo
 		/// </summary>
 		public static void MachineSetConfig()
 		{
-            SetDirectoryPriviledge(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonProgramFiles)); 
+            SetDirectoryPriviledge(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonProgramFiles)+"\\UFIDASPUS"); 
 			SetIISConfig();
 			SetMIMETypeForSpusms();
 			DeleteGlobalasax();
@@ -379,7 +379,7 @@ namespace UFIDA.TelnoVo
 			ProcessStartInfo startInfo=new ProcessStartInfo(path);
 			startInfo.WindowStyle=ProcessWindowStyle.Hidden;
 			p.StartInfo=startInfo;
-			p.StartInfo.Arguments="\""+directory+"\" /E /T /G EveryOne:F";
+			p.StartInfo.Arguments="\""+directory+"\" /E /T /G IIS_IUSRS:C";
 			p.Start();
 			p.WaitForExit();
 		}
@@ -514,7 +514,7 @@ namespace UFIDA.TelnoVo
 			string spusLogPath=System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonProgramFiles)+"\\UFIDASPUS\\css\\SpusLog";
 
 			System.IO.Directory.CreateDirectory(spusLogPath);
-			string cmdstr="cacls \"" + spusLogPath + "\" /e /t /g everyone:f";
+			string cmdstr="cacls \"" + spusLogPath + "\" /e /t /g IIS_IUSRS:c";
 			cmd(cmdstr);
 			if(!File.Exists(spusLogPath+"\\SpusDebug.log"))
 			{
@@ -528,7 +528,7 @@ namespace UFIDA.TelnoVo
 			RegistryKey nrRegKeyOne = newRegKey.OpenSubKey("SOFTWARE\\UFIDA\\Spus\\install",true); 
 			if (nrRegKeyOne != null) 
 			{ 
-				string webfilepath=nrRegKeyOne.GetValue("").ToString();
+				string webfilepath=Convert.ToString(nrRegKeyOne.GetValue(""));
 				if(webfilepath!="")
 				{
 					if(System.IO.Directory.Exists(webfilepath))
@@ -543,6 +543,7 @@ namespace UFIDA.TelnoVo
 						}
 					}
 				}
+				nrRegKeyOne.Close();
 			}
 		}
 		public static void SetMIMETypeForSpusms()
@@ -572,6 +573,7 @@ namespace UFIDA.TelnoVo
 			try
 			{
 				p.Start();
+				p.BeginErrorReadLine();
 				p.StandardInput.WriteLine(argm);
 				p.StandardInput.WriteLine("exit");
 				p.StandardOutput.ReadToEnd();
@@ -707,7 +709,7 @@ namespace UFIDA.TelnoVo
 				this.Opacity = 0;
 				this.WindowState = FormWindowState.Minimized;
 				string dbPath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location ) + @"\data\sp.mdb";
-				Command.Execute("cacls", "\"" + dbPath + "\" /G Everyone:F", "y");
+				Command.Execute("cacls", "\"" + dbPath + "\" /E /G IIS_IUSRS:C", "y");
 				CaclsBackupFolder();
 				ApacheManager.Instance.Prepare();
 			}
@@ -753,6 +755,7 @@ namespace UFIDA.TelnoVo
 				{
 					task=((UFIDA.TelnoVo.TaskManage.Task)myAl[i]).Parameters;
 					string strReturn=((UFIDA.TelnoVo.TaskManage.Task)myAl[i]).Run();
+					((UFIDA.TelnoVo.TaskManage.Task)myAl[i]).Close();
 				}
 			}
 			catch(Exception ex)
@@ -1015,13 +1018,13 @@ namespace UFIDA.TelnoVo
 				{ 
 					System.IO.Directory.CreateDirectory(backupPath);
 				}
-				Command.Execute("cacls","\"" + backupPath +"\" /G Everyone:F","y");
+				Command.Execute("cacls","\"" + backupPath +"\" /E /G IIS_IUSRS:C","y");
 				backupPath += "\\backup";
 				if(!System.IO.Directory.Exists(backupPath))
 				{ 
 					System.IO.Directory.CreateDirectory(backupPath);
 				}
-				Command.Execute("cacls","\"" + backupPath +"\" /G Everyone:F","y");
+				Command.Execute("cacls","\"" + backupPath +"\" /E /G IIS_IUSRS:C","y");
 			}
 			catch{}
 		}

@@ -382,9 +382,9 @@ namespace UFIDA.TelnoVo.UserControls
 		}
 
 		/// <summary>
-		/// Creates the backup folder if it is missing and grants Everyone full control with cacls,
-		/// answering "y" to its confirmation prompt. Any failure is swallowed, so saving still
-		/// reports success.
+		/// Creates the backup folder if it is missing and adds change rights for the web server's
+		/// accounts (IIS_IUSRS) with cacls, keeping the folder's other entries. A failure is passed
+		/// on, so saving reports it.
 		/// </summary>
 		private void CaclsBackupFolder(string StrBackupPath)
 		{
@@ -395,22 +395,24 @@ namespace UFIDA.TelnoVo.UserControls
 					Directory.CreateDirectory(StrBackupPath); 
 				}
 
-				//替换备份帐套目录属性.  
-				Command.Execute("cacls", "\"" + StrBackupPath + "\" /G Everyone:F", "y");
+				//修改备份帐套目录属性.  
+				Command.Execute("cacls", "\"" + StrBackupPath + "\" /E /G IIS_IUSRS:C", "y");
 				
 				// The backup subfolder is created and opened the same way under the chosen folder,
-				// so both levels get full rights for Everyone.
+				// so both levels get the same rights.
 				StrBackupPath = StrBackupPath + "\\backup";
 				if(!Directory.Exists(StrBackupPath))
 				{ 
 					Directory.CreateDirectory(StrBackupPath); 
 				}
 
-				//替换备份帐套目录属性.  
-				Command.Execute("cacls", "\"" + StrBackupPath + "\" /G Everyone:F", "y"); 
+				//修改备份帐套目录属性.  
+				Command.Execute("cacls", "\"" + StrBackupPath + "\" /E /G IIS_IUSRS:C", "y"); 
 			}
-			catch
-			{}
+			catch(Exception e)
+			{
+				throw new Exception("设置备份目录的过程中出现异常->" + e.Message);
+			}
 		}
 
 		/// <summary>
@@ -679,8 +681,14 @@ namespace UFIDA.TelnoVo.UserControls
 									if(rootVDir.SchemaClassName =="IIsWebVirtualDir")
 									{
 										// Each match overwrites the last one, so the virtual
-										// directory from the last site that has one is used.
-										entry = rootVDir.Children.Find("UfidaSpusWarehouse","IIsWebVirtualDir");
+										// directory from the last site that has one is used; a
+										// site root without one is skipped.
+										try
+										{
+											entry = rootVDir.Children.Find("UfidaSpusWarehouse","IIsWebVirtualDir");
+										}
+										catch
+										{}
 									}
 								}
 							}

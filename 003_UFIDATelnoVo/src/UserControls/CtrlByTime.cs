@@ -68,13 +68,13 @@ namespace UFIDA.TelnoVo.UserControls
         /// <param name="interval">间隔的分钟数的字符串</param>
         public void SetValue(string interval)
         {
-            // The box allows 1..99999 minutes, but the string is parsed as Int16. Input above
-            // 32767 therefore fails on conversion before it reaches the box. "0", and null (which
-            // converts to 0), fail on the minimum of 1.
+            // The box allows 1..99999 minutes, and the string is parsed as Int32, so every value
+            // the box returns can be set again. "0", and null (which converts to 0), fail on the
+            // minimum of 1.
             try
             {
                 //初始化该控件的显示的间隔分钟数
-                this.txtMin.Value = Convert.ToInt16(interval);
+                this.txtMin.Value = Convert.ToInt32(interval);
             }
             catch(System.Exception ex)
             {

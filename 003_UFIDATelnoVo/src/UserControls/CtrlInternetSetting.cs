@@ -642,9 +642,9 @@ namespace UFIDA.TelnoVo.UserControls
             }
             finally
             {
-                // The finally block restores the Hand cursor and the button on every path,
+                // The finally block restores the default cursor and the button on every path,
                 // including when an exception is thrown.
-                this.Cursor = Cursors.Hand;
+                this.Cursor = Cursors.Default;
                 btTestConnect.Enabled = true;
             }
         }

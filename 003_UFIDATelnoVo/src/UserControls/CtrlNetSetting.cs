@@ -298,8 +298,8 @@ namespace UFIDA.TelnoVo.UserControls
 		public bool HasChanged()
 		{
 			// This compares the in-memory configuration with the copy on disk under Common Program
-			// Files. Both OuterXml strings are upper-cased first, so a difference only in letter
-			// case, such as "http" against "HTTP", is not reported as a change.
+			// Files. The OuterXml strings are compared as they are, so a change only in letter
+			// case, such as in a password, counts as a change.
 			XmlElement curNetNode = (XmlElement)GloableVariables.ConfigDom.DocumentElement.SelectSingleNode("/configuration/css/netsetting");
 
 			XmlDocument tmpXD = new XmlDocument();
@@ -307,7 +307,7 @@ namespace UFIDA.TelnoVo.UserControls
 			// exception, not a false result.
 			tmpXD.Load(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonProgramFiles) + @"\ufidaspus\css\SpusConfig.xml");
 			XmlElement orgNetNode = (XmlElement)tmpXD.DocumentElement.SelectSingleNode("/configuration/css/netsetting");
-			if (curNetNode.OuterXml.ToUpper() == orgNetNode.OuterXml.ToUpper())
+			if (curNetNode.OuterXml == orgNetNode.OuterXml)
 			{
 				return false;
 			}

@@ -356,14 +356,14 @@ namespace UFIDA.TelnoVo.UserControls
 		{
 			try
 			{
+                this.txtSpInfo.Text = "";
                 string SpName = this.lstFile.SelectedItem.ToString();
 				UFIDA.TelnoVo.TelnoVoDbAccess.SPHandle objSpHandle = new UFIDA.TelnoVo.TelnoVoDbAccess.SPHandle();
 				// The name is passed already quoted and escaped, in the same literal form the
 				// delete builds.
 				System.Data.DataSet objDs = objSpHandle.GetSpPublishInfo("'" + SpName.Replace("'", "''") + "'");
 				// Assumes at least one row; a missing row, or no selected item when the list is
-				// cleared, throws and is swallowed by the empty catch, leaving the previous text
-				// shown.
+				// cleared, throws and is swallowed by the empty catch, leaving the box empty.
 				this.txtSpInfo.Text = objDs.Tables[0].Rows[0]["publishdesc"].ToString().Trim();
 			}
 			catch{}

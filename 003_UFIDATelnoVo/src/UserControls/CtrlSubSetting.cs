@@ -861,8 +861,8 @@ namespace UFIDA.TelnoVo.UserControls
             }
 			try
 			{
-				// Filling the list and combos is queued to the UI thread. Exceptions thrown inside
-				// InitMyTree are not caught by this try block.
+				// Filling the list and combos is queued to the UI thread. InitMyTree reports its
+				// own exceptions, which this try block does not see.
 				ThreadStart th=new ThreadStart(InitMyTree);
 				BeginInvoke(th);
 			}
@@ -886,7 +886,7 @@ namespace UFIDA.TelnoVo.UserControls
 			}
 			catch(System.Exception ex)
 			{
-				throw new Exception("初始化模块树的过程中出现异常->"+ex.Message);
+				MessageBox.Show("初始化模块树的过程中出现异常！异常信息："+ex.Message,"自动更新服务端",MessageBoxButtons.OK,MessageBoxIcon.Exclamation);
 			}
 		}
 		
@@ -918,9 +918,8 @@ namespace UFIDA.TelnoVo.UserControls
 				}
 				eUE=null;
 				
-				// The first version is auto-selected only when there are at least two. This code
-				// does not select a single entry.
-				if(comboVersion.Items.Count>=2)
+				// The first version is auto-selected whenever there is one.
+				if(comboVersion.Items.Count>=1)
 				{
 					comboVersion.SelectedIndex=0;
 				}
@@ -1185,9 +1184,10 @@ namespace UFIDA.TelnoVo.UserControls
 				int I=eUS.ChildNodes.Count;
 				for(int k=0;k<I;k++)
 				{
-					// Every child of subscribinfo is read as an element with subid and subobject
-					// attributes. A child without them makes this throw, and the exception is
-					// rethrown with a prefix.
+					// Every element child of subscribinfo is read with its subid and subobject
+					// attributes; comments and other non-element children are skipped. An element
+					// without them makes this throw, and the exception is rethrown with a prefix.
+					if(eUS.ChildNodes[k].NodeType!=XmlNodeType.Element) continue;
 					string myid=eUS.ChildNodes[k].Attributes.GetNamedItem("subid").Value.Trim();
 					string mysubobject=eUS.ChildNodes[k].Attributes.GetNamedItem("subobject").Value.Trim();
 					// A subscription counts as a duplicate only if it has the same subject,
@@ -1603,7 +1603,7 @@ namespace UFIDA.TelnoVo.UserControls
 			{
 				XmlElement eDom=(XmlElement)GloableVariables.ConfigDom.DocumentElement.SelectSingleNode("/configuration/css/subscribinfo");
 				int I=eDom.ChildNodes.Count;
-				lblCount.Text=I.ToString();
+				lblCount.Text=eDom.SelectNodes("*").Count.ToString();
 				lstSubNodeList.Items.Clear();
 				int k;
 				for(k=0;k<I;k++)
@@ -1925,9 +1925,10 @@ namespace UFIDA.TelnoVo.UserControls
 							//如果用户选择的是删除操作，则执行删除，否则弹出提示
 							if(iSubNode.Attributes.GetNamedItem("isdefault").Value.Trim().ToUpper()!="Y")
 							{
-								// The selection moves to the previous item before the node is
-								// removed, and FillLst then reloads the list and selects index 0.
-								lstSubNodeList.SelectedIndex = lstSubNodeList.SelectedIndex - 1;
+								// The selection moves to the previous item (or stays on the first)
+								// before the node is removed, and FillLst then reloads the list and
+								// selects index 0.
+								lstSubNodeList.SelectedIndex = Math.Max(lstSubNodeList.SelectedIndex - 1, 0);
 								SubsNode.RemoveChild(iSubNode);
 								FillLst();
 							}

@@ -154,11 +154,11 @@ namespace UFIDA.TelnoVo.UserControls
                 }
                 catch
                 {
-                    // If the path cannot be opened, the constructor throws first and reader is
-                    // still null, so this Close throws out of the catch and into the outer
-                    // handler.
-                    reader.Close();
+                    // The load error is shown, then passed on to the outer handler, so the tree
+                    // is not built from an empty document.
+                    if (reader != null) reader.Close();
                     MessageBox.Show("读取UfProductInfo.xml文件出现错误！", "SPUS");
+                    throw;
                 }
                 // Product and version codes are spliced into the XPath unescaped; a value holding
                 // a single quote breaks the query. A missing product or version yields null here,

@@ -68,6 +68,9 @@ namespace UFIDA.TelnoVo.UserControls
                     {
                         components.Dispose();
                     }
+                    // The schedule controls not on the panel at this moment are disposed too.
+                    foreach (Control schedule in new Control[] { ctrlByDay, ctrlByWeek, ctrlByMonth, ctrlByTime })
+                        if (schedule != null) schedule.Dispose();
                 }
                 base.Dispose( disposing );
 			}
@@ -515,7 +518,7 @@ namespace UFIDA.TelnoVo.UserControls
                     case "1":
                         // Each schedule control is created once and reused, so values entered by
                         // the user survive switching between types. Clear only detaches the old
-                        // control and does not dispose it.
+                        // control; Dispose releases them all.
                         if(this.ctrlByDay == null)
                         {
                             this.ctrlByDay = new CtrlByDay();
@@ -586,8 +589,10 @@ namespace UFIDA.TelnoVo.UserControls
                     updateSettingNode.SetAttribute("updateattime","n");
                     // When timed checks are off, every updatemethod attribute is cleared to an
                     // empty string, method included. A later load finds updateattime "n" and never
-                    // reads these values, so the cleared node stays consistent.
+                    // reads these values, so the cleared node stays consistent. The scheduled
+                    // search is switched off as well.
                     this.SetValueToTimeNode(timeNode,"","","","","","");
+                    new UFIDA.TelnoVo.TaskManage.TaskManager().SetTriggerState("TelnoVoMessager.exe","1","1","n","","","");
                 }
 
                 string settingName="AllSpInstall";

@@ -251,11 +251,10 @@ namespace UFIDA.TelnoVo.UserControls
 					clientInfo = spHandle.GetClientInfo(cmbClient.SelectedItem.ToString());
 					int infoCount=clientInfo.Tables["ClientInfo"].Rows.Count;
 
-					// When the client has no rows, txtView is not cleared, so the previous
-					// client's text stays on screen.
+					// The previous client's text is cleared even when this client has no rows.
+					txtView.Text="";
 					if(infoCount > 0)
 					{
-						txtView.Text="";
 						for(int i =0;i < infoCount; i++)
 						{
 							string temp = "";							
@@ -302,6 +301,7 @@ namespace UFIDA.TelnoVo.UserControls
 				// This is the class-id key under HKCR. If it is missing, Excel is taken to be
 				// absent and no dialog is shown.
 				rk=Registry.ClassesRoot.OpenSubKey("CLSID\\{00024500-0000-0000-C000-000000000046}");
+				if(rk!=null) rk.Close();
 			}
 			catch(Exception err)
 			{
@@ -332,9 +332,9 @@ namespace UFIDA.TelnoVo.UserControls
 				SaveFileDialog saveWeekly=new SaveFileDialog();
 				saveWeekly.Filter="Excel文档(*.xls)|*.xls";
 				saveWeekly.InitialDirectory=DefaultPath;
-				// ToShortDateString follows the current culture. A culture whose date uses '/'
-				// would put path separators into the suggested file name.
-				saveWeekly.FileName="客户端补丁更新报告"+System.DateTime.Now.ToShortDateString();
+				// A fixed date format, so that no culture puts path separators such as '/' into
+				// the suggested file name.
+				saveWeekly.FileName="客户端补丁更新报告"+System.DateTime.Now.ToString("yyyy-MM-dd");
 
 				if(saveWeekly.ShowDialog()== DialogResult.OK)
 				{
@@ -416,10 +416,12 @@ namespace UFIDA.TelnoVo.UserControls
 								currentRow++;
 							}
 							// The client cell spans from rowAdd to currentRow only when the client
-							// has two or more patch rows. With zero rows, currentRow stays at
-							// rowAdd-1, and the name still goes into A{rowAdd}. The next client
-							// then starts on that same row and overwrites it. With one row, no
-							// merge is needed.
+							// has two or more patch rows. A client with no rows still takes a row
+							// of its own for its name. With one row, no merge is needed.
+							if(drs.Length == 0)
+							{
+								currentRow++;
+							}
 							if(currentRow > rowAdd )
 							{
 								range=sheet.get_Range("A"+rowAdd.ToString(),"A"+currentRow.ToString());
@@ -458,10 +460,10 @@ namespace UFIDA.TelnoVo.UserControls
 							DataRow[] drs=ds.Tables[0].Select("spname='"+SPNameList[i].ToString().Trim().Replace("'","''")+"'" ,"client");
 							for(int j=0;j<drs.Length; j++)
 							{
-								// IndexOf is a substring test on the space-joined, lower-cased
-								// list. A client whose name is contained in an already listed name
-								// is therefore skipped. The entries are added in client order.
-								if(clientList.IndexOf(drs[j]["client"].ToString().Trim().ToLower()) < 0)
+								// Whole names are looked up in the space-joined, lower-cased list,
+								// so a name contained in an already listed one is still added. The
+								// entries are added in client order.
+								if((clientList+"  ").IndexOf("  "+drs[j]["client"].ToString().Trim().ToLower()+"  ") < 0)
 								{
 									clientList+="  "+drs[j]["client"].ToString().Trim().ToLower();
 								}
