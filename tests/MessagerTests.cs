@@ -129,6 +129,50 @@ namespace Spus.Tests
 				Assert.Equal(new[] { "KB-U861-1-20240105-P1001", "KB-U861-2-20240210-P1002" },
 					list.CheckedItems.Cast<MySpItem>().Select(i => i.Name).OrderBy(n => n).ToArray());
 			}
+
+			// P1001 and P1002 depend on each other; P1003 on a patch that is nowhere then on P1005
+			XmlDocument spList = new XmlDocument();
+			spList.LoadXml(found);
+			((XmlElement)spList.SelectSingleNode("//spinfo[@spname='KB-U861-1-20240105-P1001']")).SetAttribute("relysp", "KB-U861-2-20240210-P1002");
+			((XmlElement)spList.SelectSingleNode("//spinfo[@spname='KB-U861-3-20240315-P1003']")).SetAttribute("relysp", "KB-U861-9-20240901-P1009|KB-U861-4-20240501-P1005");
+			using (ShowUpdateForm form = new ShowUpdateForm())
+			{
+				form.SpInfoXml = spList.OuterXml;
+				form.Show();
+				CheckedListBox list = Ui.Get<CheckedListBox>(form, "lstSpFileList");
+				Func<string, int> index = name => list.Items.Cast<MySpItem>().ToList().FindIndex(i => i.Name == name);
+				list.SetItemChecked(index("KB-U861-1-20240105-P1001"), true);
+				Assert.True(list.GetItemChecked(index("KB-U861-2-20240210-P1002")));
+				list.SetItemChecked(index("KB-U861-2-20240210-P1002"), false);
+				Assert.Empty(list.CheckedItems);
+
+				list.SetItemChecked(index("KB-U861-3-20240315-P1003"), true);
+				Assert.False(list.GetItemChecked(index("KB-U861-3-20240315-P1003")));
+			}
+		}
+
+		// The finished popup's button ends the program.
+		[Fact]
+		public void FinishedPopupEndsWithItsButton()
+		{
+			ShowMessage popup = Popup(6);
+			popup.Show();
+			Assert.Equal("确定", Ui.Get<Button>(popup, "btView").Text);
+			Ui.Click(popup, "btView_Click");
+			Assert.True(Ui.Wait(() => popup.IsDisposed, 10));
+		}
+
+		// The message popup records the message as read in SpusConfig.xml; when it cannot, it says so.
+		[Fact]
+		public void MessagePopupReportsAConfigurationItCannotRecordIn()
+		{
+			File.WriteAllText("/ufidaspus/css/SpusConfig.xml", "<configuration/>");
+			TelnoVoMsgBox.TelnoVoMessage box = new TelnoVoMsgBox.TelnoVoMessage();
+			Thread load = new Thread(() => Ui.Click(box, "TelnoVoMessage_Load"));
+			load.IsBackground = true;
+			load.Start();
+			Assert.True(load.Join(30000), "the popup kept trying");
+			Assert.Contains(Ui.Shown, t => t.StartsWith("运行异常111！"));
 		}
 
 		[Fact]

@@ -634,7 +634,7 @@ namespace UFIDA.TelnoVo.SearchAndDownSpLib
 													  this.lblCurrentFileState.Text = string.Format("当前文件下载状态:{0}% {1} KB of {2} KB", rate, (int)(completedsize / 1024), (int)(length / 1024));
 													  //设置progressbar显示
 													  this.pgFileProgress.Value = rate;
-													  this.pgFileCount.Value = Convert.ToInt16(100/(this.m_FileList.Count) * this.myIndex) + Convert.ToInt16(100/(this.m_FileList.Count) * rate / 100);
+													  this.pgFileCount.Value = (100 * this.myIndex + rate) / this.m_FileList.Count;
 				}
 				));
 			}
@@ -685,7 +685,7 @@ namespace UFIDA.TelnoVo.SearchAndDownSpLib
 														  this.lblLocalPath.Text="";
 					}));
 
-					BeginDownLoad();
+					this.Invoke(new Action(BeginDownLoad));
 
 				}
 				else
@@ -752,6 +752,8 @@ namespace UFIDA.TelnoVo.SearchAndDownSpLib
 
 							FileInfo fi = new FileInfo(FileName);
 							fi.Delete();
+							//删除正在下载的临时文件
+							File.Delete(FileName + ".temp");
 							LogManager.WriteLogFile(((DownFileInfo)m_FileList[i]).SpName +"被取消下载！");
 							LogManager.WriteLogFile("DownProgress.cs->DeleteTask","删除任务结束！");
 						}

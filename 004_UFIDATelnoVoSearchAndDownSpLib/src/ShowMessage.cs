@@ -409,8 +409,8 @@ namespace UFIDA.TelnoVo.SearchAndDownSpLib
 				// while the dialog is open.
 				this.Hide();
 				// The action depends on the current button caption, so captions set in
-				// ExecuteOnState must match these literals exactly. Other captions only hide the
-				// window.
+				// ExecuteOnState must match these literals exactly. Other captions end the
+				// program, as the window is hidden and its timers are stopped.
 				if(btView.Text=="查看")
 				{
 					ShowUpdateForm showupdateform=new ShowUpdateForm();
@@ -424,6 +424,10 @@ namespace UFIDA.TelnoVo.SearchAndDownSpLib
 					// WebUpdateClient.exe is expected to be.
 					cExePath=System.IO.Path.GetDirectoryName(cExePath);
 					Process cProcess=Process.Start(System.IO.Path.GetFullPath(cExePath+"\\WebUpdateClient.exe"),"menu");
+					CommonClass.AppExit(0);
+				}
+				else
+				{
 					CommonClass.AppExit(0);
 				}
 			}
@@ -733,6 +737,12 @@ namespace UFIDA.TelnoVo.SearchAndDownSpLib
 				{
 					psubElement=(XmlElement)sub;
 				}
+			}
+			// With no enabled subscription no patch is subscribed, so the list comes back empty.
+			if(psubElement==null)
+			{
+				ghostDom.LoadXml(ghostStr+"</splist>");
+				return ghostDom;
 			}
 			string version=psubElement.Attributes.GetNamedItem("version").Value.Trim().ToString();
 			string pmodule=psubElement.Attributes.GetNamedItem("module").Value.Trim().ToString();

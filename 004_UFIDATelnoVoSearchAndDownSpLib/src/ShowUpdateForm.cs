@@ -1326,11 +1326,14 @@ namespace UFIDA.TelnoVo.SearchAndDownSpLib
                                 if (!lstSpFileList.CheckedItems.Contains(lstSpFileList.Items[indexArr[ik]]))
                                 {
 
-                                    // SetItemChecked raises ItemCheck for the dependency while
-                                    // NeedTreateRely is true, so the handler also resolves that
-                                    // item's dependencies before the explicit call below.
+                                    // ItemCheck is kept out while the dependency is ticked, so the
+                                    // dependency counts as ticked when the explicit call below
+                                    // resolves its own dependencies. A false from an earlier
+                                    // dependency stays false.
+                                    this.NeedTreateRely = false;
                                     lstSpFileList.SetItemChecked(indexArr[ik], true);
-                                    theReturnVal = this.TreatRelyOnChecked(indexArr[ik]);
+                                    this.NeedTreateRely = true;
+                                    theReturnVal = this.TreatRelyOnChecked(indexArr[ik]) && theReturnVal;
 
                                 }
 
@@ -1345,16 +1348,16 @@ namespace UFIDA.TelnoVo.SearchAndDownSpLib
                                     // already ticked, so it is unticked here and its dependants
                                     // are cleared. When it is reached from ItemCheck, the item is
                                     // not ticked yet, and returning false lets the handler keep it
-                                    // unticked.
+                                    // unticked. Either way false is returned, so the patch that
+                                    // depends on this one is not ticked either.
                                     if (lstSpFileList.CheckedItems.Contains(lstSpFileList.Items[index]))
                                     {
+                                        this.NeedTreateRely = false;
                                         lstSpFileList.SetItemChecked(index, false);
+                                        this.NeedTreateRely = true;
                                         this.TreatRelyOnUnchecked(index);
                                     }
-                                    else
-                                    {
-                                        theReturnVal = false;
-                                    }
+                                    theReturnVal = false;
 
                                 }
 
@@ -1445,11 +1448,13 @@ namespace UFIDA.TelnoVo.SearchAndDownSpLib
                     //处理依赖于此的补丁
                     for (int i = 0; i < j; ++i)
                     {
-                        if (theFlag[i] == 1)
+                        // Only dependants still ticked are unticked, with ItemCheck kept out, so
+                        // patches that depend on each other are each unticked once.
+                        if (theFlag[i] == 1 && lstSpFileList.GetItemChecked(i))
                         {
-                            // SetItemChecked raises ItemCheck for the dependant as well, which
-                            // runs TreatRelyOnUnchecked for it before the explicit recursive call.
+                            this.NeedTreateRely = false;
                             lstSpFileList.SetItemChecked(i, false);
+                            this.NeedTreateRely = true;
                             this.TreatRelyOnUnchecked(i);
                         }
                     }
@@ -1729,12 +1734,15 @@ namespace UFIDA.TelnoVo.SearchAndDownSpLib
                     // compares values of a single type.
                     myAL.Sort();
                     // The list is cleared only after every key has been computed, so any failure
-                    // above leaves the list unchanged.
+                    // above leaves the list unchanged. Ticked patches are ticked again.
+                    System.Collections.ArrayList ticked = new System.Collections.ArrayList(lstSpFileList.CheckedItems);
                     lstSpFileList.Items.Clear();
+                    this.NeedTreateRely = false;
                     for (int i=0;i<myAL.Count;i++)
                     {
-                        lstSpFileList.Items.Add((MySpItem)myHash[myAL[i]]);
+                        lstSpFileList.Items.Add((MySpItem)myHash[myAL[i]], ticked.Contains(myHash[myAL[i]]));
                     }
+                    this.NeedTreateRely = true;
                 }
                 catch (Exception e1)
                 {

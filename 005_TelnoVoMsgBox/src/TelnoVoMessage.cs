@@ -201,11 +201,12 @@ namespace TelnoVoMsgBox
 				timer1.Enabled=true;
 				
 				//记录前台已经显示了该消息
+				int attempts=0;
                 while(true)
 				{
-				   // Any exception in an attempt, such as a locked or missing file, starts another
-				   // attempt; only a successful Save leaves the loop, and the form stays blocked
-				   // in Load until then.
+				   // Any exception in an attempt, such as a file locked by another popup, starts
+				   // another attempt 100 ms later; after 50 attempts the last error is passed on
+				   // to the handler below.
 				   try
 				   {
 					
@@ -233,6 +234,8 @@ namespace TelnoVoMsgBox
 				   }
 				   catch
 				   {
+					    if(++attempts>=50) throw;
+					    System.Threading.Thread.Sleep(100);
                         continue;	   
 				   }
 				}
