@@ -47,6 +47,44 @@ namespace Spus.Tests
 			Assert.Equal(new[] { "sp.mdb" }, Entries(TestEnv.BackupFolder + "/backup/dbbackup.zip"));
 		}
 
+		// The incremental backup that unzips the archive, over a zero-length archive and then over
+		// one with no entries.
+		[Fact]
+		public void BackupByUnzippingRebuildsAnEmptyArchive()
+		{
+			string zip = TestEnv.BackupFolder + "/backup/spbackup.zip";
+			Directory.CreateDirectory(TestEnv.BackupFolder + "/backup");
+			File.WriteAllText(zip, "");
+			Patch("KB-U861-1-20240105-P1001");
+			new BackupHelper().BackupNew();
+			Assert.Equal(new[] { "KB-U861-1-20240105-P1001.msi" }, Entries(zip));
+
+			new ZipOutputStream(File.Create(zip)).Close();
+			Patch("KB-U861-2-20240210-P1002");
+			new BackupHelper().BackupNew();
+			Assert.Equal(new[] { "KB-U861-1-20240105-P1001.msi", "KB-U861-2-20240210-P1002.msi" }, Entries(zip));
+		}
+
+		// Appending to an archive keeps what it holds; an update that fails says so.
+		[Fact]
+		public void AppendKeepsEntriesAndFailedUpdateIsReported()
+		{
+			Patch("KB-U861-1-20240105-P1001");
+			Patch("KB-U861-2-20240210-P1002");
+			string zip = TestEnv.BackupFolder + "/append.zip";
+			SpusZipManager zipper = new SpusZipManager();
+			zipper.AppendFiles(new[] { TestEnv.Warehouse + "/KB-U861-1-20240105-P1001.msi" }, zip);
+			zipper.AppendFiles(new[] { TestEnv.Warehouse + "/KB-U861-2-20240210-P1002.msi" }, zip);
+			Assert.Equal(new[] { "KB-U861-1-20240105-P1001.msi", "KB-U861-2-20240210-P1002.msi" }, Entries(zip));
+
+			// a patch deleted from the store after it was listed
+			Patch("KB-U861-3-20240315-P1003");
+			FileInfo listed = new FileInfo(TestEnv.Warehouse + "/KB-U861-3-20240315-P1003.msi");
+			Assert.True(listed.Exists);
+			File.Delete(listed.FullName);
+			Assert.ThrowsAny<Exception>(() => zipper.AddFiles(new[] { listed }, zip, false));
+		}
+
 		[Fact]
 		public void DatabaseBackupLoadedAsTheWebServiceLoadsIt()
 		{

@@ -85,9 +85,9 @@ namespace UFIDA.TelnoVo
                     backUpFileName[backUpFileName.Length - 1] = fileBackupPath + "\\" + reFileName;
 
                     //开始备份
-                    string zipFileName = fileBackupPath + "\\" + DateTime.Now.ToString("'spbackup_'yyyyMMddhhmmss'.zip'");
-                    // The name uses the 12-hour "hh" format, so runs twelve hours apart on the
-                    // same day get the same name and the earlier archive is deleted.
+                    string zipFileName = fileBackupPath + "\\" + DateTime.Now.ToString("'spbackup_'yyyyMMddHHmmss'.zip'");
+                    // The name uses the 24-hour "HH" format, so only a run in the same second gets
+                    // the same name, and the earlier archive is then deleted.
                     if (File.Exists(zipFileName))
                         File.Delete(zipFileName);
                     SpusZipManager zipManager = new SpusZipManager();
@@ -207,6 +207,7 @@ namespace UFIDA.TelnoVo
                             //重新完整备份
                             //清空
                             File.Delete(zipSpFile);
+                            sourcefiles = sourceFilesString.Substring(0, sourceFilesString.Length - 1).Split('|');
                         }
                         else
                         {
@@ -244,21 +245,23 @@ namespace UFIDA.TelnoVo
 
                             for (int i = 0; i < strSource.Length; i++)
                             {
-                                // Matches by substring, ignoring case, against "|name1|name2". A
-                                // file whose name is the start of an existing name (e.g. "a"
-                                // against "|ab") counts as already backed up.
-                                if (tempfilename.IndexOf("|" + strSource[i], StringComparison.CurrentCultureIgnoreCase) < 0)
+                                // Matches whole names, ignoring case, against "|name1|name2|", so
+                                // "a" does not count as backed up because "ab" is.
+                                if ((tempfilename + "|").IndexOf("|" + strSource[i] + "|", StringComparison.CurrentCultureIgnoreCase) < 0)
                                 {
                                     targetfiles += strTarget[i] + "|";
                                 }
                             }
                             LogManager.WriteLogFile("TelnoVoSpBackup:ZipDBFile:组织最终的补丁文件");
-                            //备份补丁
-                            string[] backupSource = tempfilename.Substring(1).Split('|');
-                            string[] backupTarget = temptargetfilename.Substring(0, temptargetfilename.Length - 1).Split('|');
-                            for (int i = 0; i < backupSource.Length; i++)
+                            //备份补丁（原有备份中没有文件时跳过）
+                            if (tempfilename.Length > 0)
                             {
-                                targetfiles += backupTarget[i] + "|";
+                                string[] backupSource = tempfilename.Substring(1).Split('|');
+                                string[] backupTarget = temptargetfilename.Substring(0, temptargetfilename.Length - 1).Split('|');
+                                for (int i = 0; i < backupSource.Length; i++)
+                                {
+                                    targetfiles += backupTarget[i] + "|";
+                                }
                             }
 
                             if (targetfiles.Length > 0)
@@ -442,7 +445,7 @@ namespace UFIDA.TelnoVo
 
                 // The current database is copied to "<name>.<timestamp>.bak" before it is deleted,
                 // so a failed unzip still leaves a copy.
-                File.Copy(spDbFileName, spDbFileName + DateTime.Now.ToString("'.'yyyyMMddhhmmss'.bak'"));
+                File.Copy(spDbFileName, spDbFileName + DateTime.Now.ToString("'.'yyyyMMddHHmmss'.bak'"));
                 File.Delete(spDbFileName);
 
                 zipManager.UnZipFile(zipDBFile, spDbPath);

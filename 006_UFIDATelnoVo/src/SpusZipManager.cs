@@ -28,18 +28,20 @@ namespace UFIDA.TelnoVo
         /// <param name="zipedFile">压缩后的新文件名（包括全路径）</param>
         public void ZipFiles(string[] sourceFile, string zipedFile)
         {
+            ZipOutputStream zipOutputStream = null;
+            FileStream fs = null;
             try
             {
                 string[] filenames = sourceFile;
                 //创建文件流
                 FileStream fileStream = File.Create(zipedFile);
                 //创建压缩文件流
-                ZipOutputStream zipOutputStream = new ZipOutputStream(fileStream);
+                zipOutputStream = new ZipOutputStream(fileStream);
                 //依次处理参数数组里的每一个文件
                 foreach (string file in filenames)
                 {
                     // A missing source throws after the archive is already created, leaving it
-                    // partly written and the streams open.
+                    // partly written; the catch below closes the streams.
                     if (!File.Exists(file))
                     {
                         throw new Exception("没找到文件：" + file);
@@ -50,7 +52,7 @@ namespace UFIDA.TelnoVo
                     //设置压缩等级
                     zipOutputStream.SetLevel(6);
                     //创建文件流，读取文件内容到压缩文件流
-                    FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read);
+                    fs = new FileStream(file, FileMode.Open, FileAccess.Read);
                     int count;
                     byte[] buffer = new byte[10240];
                     //写文件到压缩包中，一个一个文件处理直到压缩完毕
@@ -72,6 +74,8 @@ namespace UFIDA.TelnoVo
             }
             catch (Exception e)
             {
+                if (fs != null) fs.Close();
+                if (zipOutputStream != null) zipOutputStream.Close();
                 throw e;
             }
         }
@@ -85,6 +89,8 @@ namespace UFIDA.TelnoVo
         /// <param name="testPath">解压后新文件所在的文件夹(相对路径)+"\\"</param>
         public void UnZipFile(string zipedFile, string testPath)
         {
+            ZipInputStream s = null;
+            FileStream streamWriter = null;
             try
             {
                 //目标目录是否存在，不存在则新建
@@ -93,7 +99,7 @@ namespace UFIDA.TelnoVo
                     Directory.CreateDirectory(testPath);
                 }
                 //打开压缩包，获取其中保存的文件
-                ZipInputStream s = new ZipInputStream(File.OpenRead(zipedFile));
+                s = new ZipInputStream(File.OpenRead(zipedFile));
                 string filename = "";
                 ZipEntry theEntry;
                 while ((theEntry = s.GetNextEntry()) != null)
@@ -109,7 +115,7 @@ namespace UFIDA.TelnoVo
                     if (filename != "")
                     {
                         //创建解压目标文件
-                        FileStream streamWriter = File.Create(newFile);
+                        streamWriter = File.Create(newFile);
                         int size;
                         byte[] data = new byte[10240];
                         //写数据到目标解压文件中
@@ -127,6 +133,8 @@ namespace UFIDA.TelnoVo
             }
             catch (Exception e)
             {
+                if (streamWriter != null) streamWriter.Close();
+                if (s != null) s.Close();
                 throw e;
             }
         }
@@ -235,6 +243,8 @@ namespace UFIDA.TelnoVo
         /// </summary>
         public void AppendFiles(string[] sourceFile, string zipedFile)
         {
+            ZipOutputStream zipOutputStream = null;
+            FileStream fs = null;
             try
             {
                 //创建文件流
@@ -245,10 +255,20 @@ namespace UFIDA.TelnoVo
                 }
                 else
                 {
-                    fileStream = File.OpenWrite(zipedFile);
+                    // An existing archive keeps its entries: the files are added to it in place,
+                    // replacing entries of the same name.
+                    foreach (string file in sourceFile)
+                    {
+                        if (!File.Exists(file))
+                        {
+                            throw new Exception("没找到文件：" + file);
+                        }
+                    }
+                    AddFiles(Array.ConvertAll(sourceFile, file => new FileInfo(file)), zipedFile, true);
+                    return;
                 }
                 //创建压缩文件流
-                ZipOutputStream zipOutputStream = new ZipOutputStream(fileStream);
+                zipOutputStream = new ZipOutputStream(fileStream);
                 //依次处理参数数组里的每一个文件
                 foreach (string file in sourceFile)
                 {
@@ -263,7 +283,7 @@ namespace UFIDA.TelnoVo
                     //设置压缩等级
                     zipOutputStream.SetLevel(6);
                     //创建文件流，读取文件内容到压缩文件流
-                    FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read);
+                    fs = new FileStream(file, FileMode.Open, FileAccess.Read);
                     int count;
                     byte[] buffer = new byte[10240];
                     //写文件到压缩包中，一个一个文件处理直到压缩完毕
@@ -283,6 +303,8 @@ namespace UFIDA.TelnoVo
             }
             catch (Exception e)
             {
+                if (fs != null) fs.Close();
+                if (zipOutputStream != null) zipOutputStream.Close();
                 throw e;
             }
         }
@@ -335,6 +357,7 @@ namespace UFIDA.TelnoVo
                     if (zipped.IsUpdating)
                         zipped.AbortUpdate();
                     zipped.Close();
+                    throw;
                 }
             }
         }
