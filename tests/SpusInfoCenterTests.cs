@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Xml;
 using UFIDA.TelnoVo.TelnoVoDbAccess;
@@ -40,8 +41,30 @@ namespace Spus.Tests
 			Assert.Equal("KB-U861-1-20240105-P1001", sps[0].Attributes["relysp"].Value);
 			Assert.NotNull(doc.SelectSingleNode("/splist/UnRead"));
 
+			// one installed patch a child
+			Assert.Equal(new[] { "KB-U861-3-20240315-P1003", "KB-U861-4-20240501-P1005" }, Names(TestEnv.Soap(TestEnv.UssUrl + Service, "UFIDA", "GetSupsInfo",
+				"queryXml", Request("cssuss", "<sp id='KB-U861-1-20240105-P1001'/><sp id='KB-U861-2-20240210-P1002'/>", ""))));
+
 			Assert.Equal("请求参数不合法!", TestEnv.Soap(TestEnv.UssUrl + Service, "UFIDA", "GetSupsInfo", "queryXml", "<clientinfo><install/>"));
 			Assert.Equal("请求参数不合法!", TestEnv.Soap(TestEnv.UssUrl + Service, "UFIDA", "GetSupsInfo", "queryXml", "<other/>"));
+		}
+
+		static string[] Names(string result)
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml(WebUtility.HtmlDecode(result));
+			return doc.SelectNodes("/splist/spinfo/@spname").Cast<XmlNode>().Select(n => n.Value).ToArray();
+		}
+
+		// A request in the form the method documents, without a require element: this server's
+		// subscriptions are asked for.
+		[Fact]
+		public void RemoteRequestGetsThisServersSubscribedPatches()
+		{
+			TestEnv.ShippedConfig("003_UFIDATelnoVo/SpusConfig.xml");
+			string result = TestEnv.Soap(TestEnv.UssUrl + Service, "UFIDA", "GetRequiredXMLRomote", "xmlClient",
+				"<clientinfo><install spserver='LocalUss' flag='CscUss' version='5.2g0623' client='' clientN='010000' clientType='3'><sp id='KB-U861-1-20240105-P1001'/></install></clientinfo>");
+			Assert.Equal(new[] { "KB-U861-2-20240210-P1002", "KB-U861-3-20240315-P1003", "KB-U861-4-20240501-P1005" }, Names(result));
 		}
 
 		[Fact]

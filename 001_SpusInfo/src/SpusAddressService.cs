@@ -44,8 +44,8 @@ namespace SpusInfo
                 }
                 catch (Exception ex)
                 {
-                    // A parse failure is only logged and leaves strErr unchanged, unlike request
-                    // failures.
+                    // A parse failure is logged and reported in strErr, as request failures are.
+                    strErr = ex.Message;
                     Log4NetInfo.ErrorInfo("[SpusInfoService]- GetSpusServerIp() - catch exception " + ex.Message);
                     return "";
                 }

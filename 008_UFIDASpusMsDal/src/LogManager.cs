@@ -51,10 +51,11 @@ namespace UFIDA.SpusMsDal
                 //防止Log文件不存在
                 filepath = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles)+"\\UFIDASPUS\\css\\SpusLog\\SpusDebug.log";
                 System.IO.FileStream fs = new System.IO.FileStream(filepath, System.IO.FileMode.Append, System.IO.FileAccess.Write);
-                StreamWriter sr = new StreamWriter(fs);
-                sr.WriteLine(stroutput);
-                sr.Flush();
-                sr.Close();
+                using (StreamWriter sr = new StreamWriter(fs))
+                {
+                    sr.WriteLine(stroutput);
+                    sr.Flush();
+                }
             }else{
                 StreamWriter sr = File.AppendText(filepath);
     	        sr.WriteLine(stroutput);

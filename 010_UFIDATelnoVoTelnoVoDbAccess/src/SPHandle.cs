@@ -902,7 +902,9 @@ namespace UFIDA.TelnoVo.TelnoVoDbAccess
 			RegistryKey regValue=rKey.OpenSubKey("SOFTWARE\\UFIDA\\Spus\\install");		
 			if( regValue != null )
 			{
-				return regValue.GetValue("").ToString();
+				string path=regValue.GetValue("").ToString();
+				regValue.Close();
+				return path;
 			}
 			else
 				throw new Exception("服务异常，请重新安装补丁服务服务端！");

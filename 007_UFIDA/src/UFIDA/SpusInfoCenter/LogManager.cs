@@ -80,17 +80,21 @@ namespace UFIDA.SpusInfoCenter
 			string logFile = m_LogFile;
 			string strLog = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + megLog;
 
-			if(File.Exists (logFile))
+			// Web requests write one at a time, so that two of them never open the file together.
+			lock(typeof(LogManager))
 			{
-				StreamWriter sw = File.AppendText(logFile);
-				sw.WriteLine(strLog);
-				sw.Close();
-			} 
-			else 
-			{
-				StreamWriter sw = File.CreateText(logFile);
-				sw.WriteLine(strLog);
-				sw.Close();
+				if(File.Exists (logFile))
+				{
+					StreamWriter sw = File.AppendText(logFile);
+					sw.WriteLine(strLog);
+					sw.Close();
+				} 
+				else 
+				{
+					StreamWriter sw = File.CreateText(logFile);
+					sw.WriteLine(strLog);
+					sw.Close();
+				}
 			}
 		}
 		#endregion

@@ -195,9 +195,8 @@ namespace UFIDA.SpusInfoCenter
 							ussHttpAddress=this.GetHttpServer(spserver);
 							ussFtpAddress=this.GetFtpServer(spserver);
 							//读取客户端提交的已安装已存在补丁信息
-							if(node.ChildNodes.Count != 0)
+							foreach(XmlNode childNode in node.ChildNodes)
 							{
-								XmlNode childNode = node.FirstChild;
 								string idList = childNode.Attributes["id"].Value;
 								if(!idList.Equals(""))
 								{
@@ -325,7 +324,9 @@ namespace UFIDA.SpusInfoCenter
 			regeditObj2=regeditObj.OpenSubKey(RegeditPath);
 			if(regeditObj2!=null)
 			{
-				return regeditObj2.GetValue("").ToString();
+				string path=regeditObj2.GetValue("").ToString();
+				regeditObj2.Close();
+				return path;
 			}
 			else
 				throw new Exception("服务异常，请重新安装补丁服务服务端！");
@@ -362,7 +363,9 @@ namespace UFIDA.SpusInfoCenter
 				doc1.XmlResolver=null;
 				doc1.LoadXml(xmlClient);
 				XmlNode subnode=doc1.DocumentElement.SelectSingleNode("require/sub");
-				subnode.ParentNode.RemoveChild(subnode); //添加子机时删除CSS标准版的请求订阅信息  SP
+				if(subnode!=null) subnode.ParentNode.RemoveChild(subnode); //添加子机时删除CSS标准版的请求订阅信息  SP
+				//请求中没有require节点时添加，用于放置订阅信息
+				if(doc1.DocumentElement.SelectSingleNode("require")==null) doc1.DocumentElement.AppendChild(doc1.CreateElement("require"));
 				//删除及添加补丁的订阅信息节点以后添加子机的订阅信息
 				//读取服务器订阅信息
 				XmlDocument doc=new XmlDocument();

@@ -92,8 +92,14 @@ namespace UFIDA.SpusInfoCenter
 			string filename=filepath.Substring(head,filepath.Length-head);
 			updateinfo.filepath=filename;
 			updateinfo.bin=new byte[infile.Length];
-			infile.Read(updateinfo.bin,0,(int)infile.Length);
-			infile.Close();
+			try
+			{
+				infile.Read(updateinfo.bin,0,(int)infile.Length);
+			}
+			finally
+			{
+				infile.Close();
+			}
 
 			updateinfo.time=File.GetLastWriteTimeUtc(filepath);
 
@@ -188,9 +194,10 @@ namespace UFIDA.SpusInfoCenter
 				{
 					File.Delete(filepath);
 				}
-				FileStream outfile=File.Create(filepath);
-				outfile.Write(content,0,content.Length);
-				outfile.Close();
+				using(FileStream outfile=File.Create(filepath))
+				{
+					outfile.Write(content,0,content.Length);
+				}
 			}
 			catch(Exception ex)
 			{
