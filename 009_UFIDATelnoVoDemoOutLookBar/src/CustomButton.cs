@@ -58,7 +58,7 @@ namespace UFIDA.TelnoVo.DemoOutLookBar
 		public Icon Icon
 		{
 			get { return m_Icon;}
-			set	{m_Icon = value;}
+			set	{m_Icon = value; Invalidate();}
 		}
 	}
 }

@@ -338,8 +338,7 @@ namespace UFIDA.TelnoVo.TaskManage
 						default :
 							throw new Exception("没有这种人物类型！") ;
 					}
-				// Only RunExe fills the result; the DLL and DOM paths return an empty string even
-				// on success.
+				// RunExe and RunDotNetDll fill the result; the DOM path returns an empty string.
 				return strResult;
 			}
 			catch(Exception e)
@@ -416,7 +415,7 @@ namespace UFIDA.TelnoVo.TaskManage
 				newObject = assembly.CreateInstance(param[0]);
 				// The method is called with no arguments, and its result must be a string or null,
 				// otherwise the cast throws.
-				String Result = (String)newObject.GetType().InvokeMember (param[1],BindingFlags.InvokeMethod,null,newObject,null);
+				strResult = (String)newObject.GetType().InvokeMember (param[1],BindingFlags.InvokeMethod,null,newObject,null);
 			
 			}
 			catch(Exception e)
@@ -435,7 +434,10 @@ namespace UFIDA.TelnoVo.TaskManage
 		/// </summary>
 		public void Close()
 		{
-
+			if(myProc!=null)
+			{
+				myProc.Close();
+			}
 		}
 	}
 	#endregion

@@ -159,7 +159,7 @@ namespace WebUpdateClient
 								File.SetAttributes( path,FileAttributes.Normal);
 							}
 
-							string folderPath = path.Replace(Path.GetFileName(path),"");
+							string folderPath = path.Substring(0, path.Length - Path.GetFileName(path).Length);
 
 							try
 							{
@@ -171,12 +171,12 @@ namespace WebUpdateClient
 
 							if ( info2.bin!=null && info2.bin.Length > 0 )
 							{ 
-								FileStream fs = File.Create( path ) ;
+								using ( FileStream fs = File.Create( path ) )
+								{
+                                    LogManager.WriteLogFile("创建文件  " + path + "   并写入大小是  " + info2.bin.Length + "   这个大的文件" + info2.filepath.ToString() );
 
-                                LogManager.WriteLogFile("创建文件  " + path + "   并写入大小是  " + info2.bin.Length + "   这个大的文件" + info2.filepath.ToString() );
-
-								fs.Write( info2.bin, 0, info2.bin.Length ) ;
-								fs.Close ( ) ; 
+									fs.Write( info2.bin, 0, info2.bin.Length ) ;
+								}
 								File.SetLastWriteTimeUtc( path, info2.time.ToUniversalTime() ) ;
 							}
                              

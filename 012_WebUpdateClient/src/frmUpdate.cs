@@ -246,7 +246,12 @@ namespace WebUpdateClient
 
 
 			if ( updates == null )
+			{
 				MessageBox.Show ( "没有搜索到任何更新信息，您的工具可能是最新版本!" ) ;
+				this.Cursor = Cursors.Default;
+				btExit.Enabled = true ;
+				btWebUpdate.Enabled = true ;
+			}
 			else
 			{
 				LogManager.WriteLogFile(" Threads(updates, Application.StartupPath, new OutputDelegate( UpdateText ), new ProgressDelegate( UpdateProgress ) ) "); 
